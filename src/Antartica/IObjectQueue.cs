@@ -1,0 +1,4 @@
+public interface IObjectQueue
+{
+	void Reclaim(QueueObject queueObject);
+}

@@ -1,0 +1,5 @@
+public interface IOverrideable
+{
+	string OverrideName { get; }
+	uint OverrideVersion { get; }
+}

@@ -1,0 +1,7 @@
+public enum InputSource
+{
+	KeyboardMouse = 0,
+	KeyboardOnly,
+	Pad,
+	AI,
+}

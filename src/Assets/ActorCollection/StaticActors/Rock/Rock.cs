@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Rock : PhysicActor
+{
+    #region Unity Methods
+
+    protected override void Awake()
+    {
+        base.Awake();
+        OnRecycle();
+    }
+
+    #endregion
+}

@@ -1,0 +1,9 @@
+using System;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+using UnityEngine;
+using Vector2 = UnityEngine.Vector2;
+
+public class TossedKnife : SharpProjectile
+{
+}

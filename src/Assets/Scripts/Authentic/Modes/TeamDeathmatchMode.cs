@@ -1,0 +1,8 @@
+public class TeamDeathmatchMode : GameMode
+{
+	public const string Id = "team";
+
+	public TeamDeathmatchMode()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public class AIPlayerInfo : BasePlayerInfo
+{
+	public AIPlayerInfo()
+	{
+	}
+}

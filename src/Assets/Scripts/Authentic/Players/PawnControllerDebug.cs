@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PawnControllerDebug
+{
+	private class StateValue
+	{
+		public float Current;
+
+		public float Min;
+
+		public float Max;
+
+		public void Set(float @new)
+		{
+			this.Current = @new;
+			this.Min = Mathf.Min(this.Min, @new);
+			this.Max = Mathf.Max(this.Max, @new);
+		}
+	}
+
+	private class State
+	{
+		public PawnControllerDebug.StateValue Value;
+
+		public PawnControllerDebug.StateValue RawValue;
+
+		public State()
+		{
+			this.Value = new PawnControllerDebug.StateValue();
+		}
+	}
+
+	private Dictionary<string, PawnControllerDebug.State> _state;
+
+	public PawnControllerDebug()
+	{
+		this._state = new Dictionary<string, PawnControllerDebug.State>();
+	}
+
+	public void Add(string name, float value, float? rawValue = null)
+	{
+		PawnControllerDebug.State state;
+		if (!this._state.TryGetValue(name, out state))
+		{
+			state = new PawnControllerDebug.State();
+			this._state[name] = state;
+		}
+		if (rawValue.HasValue)
+		{
+			if (state.RawValue == null)
+			{
+				state.RawValue = new PawnControllerDebug.StateValue();
+			}
+			state.RawValue.Set(rawValue.Value);
+		}
+		state.Value.Set(value);
+	}
+
+	public void Draw(float x, float y, float width, float height, float lineHeight = 20f)
+	{
+		Rect position = new Rect(x, y, width, height);
+		Rect rect = new Rect(x + 5f, y + 5f, width, lineHeight);
+		GUI.Box(position, string.Empty);
+		using (Dictionary<string, PawnControllerDebug.State>.Enumerator enumerator = this._state.GetEnumerator())
+		{
+			while (enumerator.MoveNext())
+			{
+				KeyValuePair<string, PawnControllerDebug.State> current = enumerator.Current;
+				PawnControllerDebug.State value = current.Value;
+				rect.x = x + 5f;
+				GUI.Label(rect, string.Format("{0}:", current.Key));
+				rect.x += 15f;
+				rect.y += rect.height + 5f;
+				this.DrawState(ref rect, "Value", value.Value);
+				if (value.RawValue != null)
+				{
+					this.DrawState(ref rect, "Raw value", value.RawValue);
+				}
+			}
+		}
+	}
+
+	private void DrawState(ref Rect rect, string name, PawnControllerDebug.StateValue value)
+	{
+		float x = rect.x;
+		GUI.Label(rect, string.Format("{0}:", name));
+		rect.x += 15f;
+		rect.y += rect.height + 5f;
+		GUI.Label(rect, string.Format("Cur: {0}", value.Current));
+		rect.y += rect.height + 5f;
+		GUI.Label(rect, string.Format("Min: {0}", value.Min));
+		rect.y += rect.height + 5f;
+		GUI.Label(rect, string.Format("Max: {0}", value.Max));
+		rect.y += rect.height + 5f;
+		rect.x = x;
+	}
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AudioSettingsView : BaseSettingsView {
+    [SerializeField] private MenuSlider _musicSlider, _effectsSlider;
+
+    protected override void Register()
+    {
+        Utils.Register(_musicSlider, ebc => ebc.MusicVolume);
+        Utils.Register(_effectsSlider, ebc => ebc.EffectsVolume);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class KeyIconTest : MonoBehaviour
+{
+	[SerializeField] KeyIcon _icon;
+
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public interface INoise
+{
+	ulong UsedStreams { get; }
+	float At(float x);
+	float RawAt(int x);
+}

@@ -1,0 +1,4 @@
+public interface IProcGenBlock<T>
+{
+	T At(int x, int y);
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MusicCollection : MonoBehaviour
+{
+  #region Functions
+
+  void Awake()
+  {
+  }
+
+  #endregion
+}

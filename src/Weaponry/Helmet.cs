@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Helmet : Wearable
+{
+	public Helmet()
+    {
+    }
+}

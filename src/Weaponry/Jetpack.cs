@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Jetpack : Wearable
+{
+	public Jetpack()
+    {
+    }
+}

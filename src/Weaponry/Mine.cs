@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Mine : ExplosiveProjectile
+{
+	public Mine()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public abstract class SpecialWeapon : Weapon
+{
+	protected SpecialWeapon()
+    {
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Vest : Wearable
+{
+	public Vest()
+    {
+    }
+}
