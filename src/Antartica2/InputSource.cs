@@ -4,4 +4,5 @@ public enum InputSource
 	KeyboardOnly,
 	Pad,
 	AI,
+	None,
 }

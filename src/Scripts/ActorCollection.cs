@@ -60,7 +60,7 @@ public class ActorCollection : MonoBehaviour
     }
   }
 
-  public T Create<T>(int id, bool activated) where T : Actor
+  public T Create<T>(int id, bool activated = false) where T : Actor
   {
     if (typeof(T) == typeof(Projectile))
     {

@@ -170,7 +170,7 @@ public class Terrain2DDebugger : DebugTool, IDebugger
 			var y = 0f;
 			var z = id++ * degRot;
 
-			Gizmos.DrawLine(from, to + (Quaternion.Euler(x, y, z) * Vector3.right * .5f) * 2f);
+			Gizmos.DrawLine(from, to + (Vector2)(Quaternion.Euler(x, y, z) * Vector3.right * .5f) * 2f);
 		}
 	}
 }

@@ -292,7 +292,7 @@ public class PhysicManager : Singleton<PhysicManager>
                         Normal = raycast.normal,
                         Power = ray.Power,
                         Edge = ray.Edge,
-                        SoundSet = ray.Edge == SlashEdge.Sharp ? actor.SharpHitSounds : actor.BluntHitSounds
+                        SoundSet = ray.Edge == MeleeWeapon.Edge.Sharp ? actor.SharpHitSounds : actor.BluntHitSounds
                     });
 
                     if (actor.Penetrable)

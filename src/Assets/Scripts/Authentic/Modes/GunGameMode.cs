@@ -151,8 +151,8 @@ public class GunGameMode : GameMode
 	{
 		int weaponId = this.GetWeaponFor(player);
 		pawn.Inventory.Clear();
-		GameMode.GiveWeapon(pawn, weaponId);
-		GameMode.GiveWeapon(pawn, 22);
+		GiveWeapon(pawn, weaponId);
+		GiveWeapon(pawn, 22);
 	}
 
 	private void ChangeLevel(BasePlayerInfo player, int delta)

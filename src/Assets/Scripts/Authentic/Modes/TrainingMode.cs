@@ -59,7 +59,7 @@ public class TrainingMode : GameMode
 		}
 		else
 		{
-			GameMode.GiveWeapon(pawn, this.PickAIWeapon());
+			GiveWeapon(pawn, this.PickAIWeapon());
 			player.GetComponent<RandomAIPlayer>().StartRage();
 		}
 	}

@@ -62,7 +62,7 @@ public class GameInfo : Singleton<GameInfo>
                 info.BunnyType = 0;
             }
 
-            info.PawnController.Initialize();
+            (info.PawnController as PlayerPawnController)?.Initialize();
         }
 
         _spawnManager.Initialize(_players);
@@ -74,7 +74,7 @@ public class GameInfo : Singleton<GameInfo>
         var obj = new GameObject(name, typeof(PlayerPawnController), typeof(PlayerInfo));
         var info = obj.GetComponent<PlayerInfo>();
         info.BunnyType = profile.BunnyType;
-        info.PawnController.Profile = profile;
+        ((PlayerPawnController)info.PawnController).Profile = profile;
 
         _players[slot] = info;
     }

@@ -65,7 +65,7 @@ public class ButtonBar : Singleton<ButtonBar>
         config.Label.alignment = TextAnchor.MiddleLeft;
     }
 
-    public void SetButtons(IEnumerable<Spec> specs)
+    public void SetButtons(params Spec[] specs)
     {
         HideBar();
         foreach (var spec in specs)

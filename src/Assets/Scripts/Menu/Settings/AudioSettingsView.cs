@@ -6,7 +6,7 @@ public class AudioSettingsView : BaseSettingsView {
 
     protected override void Register()
     {
-        Utils.Register(_musicSlider, ebc => ebc.MusicVolume);
-        Utils.Register(_effectsSlider, ebc => ebc.EffectsVolume);
+        Utils.Register(_musicSlider, GlobalSettings.MusicVolume);
+        Utils.Register(_effectsSlider, GlobalSettings.EffectsVolume);
     }
 }

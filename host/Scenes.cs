@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// The scenes in build order, as the Unity player would load them: 0 intro, 1 main menu, then the maps.
+/// </summary>
+public static class Scenes
+{
+    public static void Register()
+    {
+        Host.RegisterScene("Intro", MenuScene.Create);
+        Host.RegisterScene("Main Menu", MenuScene.Create);
+    }
+}

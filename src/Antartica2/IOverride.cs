@@ -1,0 +1,4 @@
+/// <summary>User data that overrides an <see cref="ICustomOverrideable"/>'s values.</summary>
+public interface IOverride
+{
+}

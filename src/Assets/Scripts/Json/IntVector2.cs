@@ -1,0 +1,4 @@
+public struct IntVector2
+{
+    public int x, y;
+}

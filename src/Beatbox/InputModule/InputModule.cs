@@ -1,0 +1,4 @@
+// Imported by BaseBindView; nothing from it is used.
+namespace Beatbox.InputModule
+{
+}

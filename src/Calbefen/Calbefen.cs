@@ -1,0 +1,4 @@
+// Imported by Weapon and AerodynamicProjectile; nothing from it is used.
+namespace Calbefen
+{
+}

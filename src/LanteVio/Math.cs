@@ -1,0 +1,4 @@
+// LanteVio.Math is imported by PhysicActor; the vector helpers it used are global (Vector2Ext).
+namespace LanteVio.Math
+{
+}

@@ -1,0 +1,333 @@
+// Stand-in for the Unity engine (UnityEngine.dll): 2D physics, plain but working.
+// Bodies integrate forces, gravity and velocity; colliders have world geometry; queries answer by layer mask;
+// dynamic bodies are pushed out of what they overlap, with collision and trigger messages.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum ForceMode2D { Force, Impulse }
+    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+
+    public static class LayerMask
+    {
+        /// The project's layers: Unity's built-in ones, then the game's own.
+        static readonly string[] Names =
+        {
+            "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Special Raycast", "",
+            "Actor Overlap", "Actor Raycast", "Terrain Overlap", "Terrain Raycast", "Ragdoll", "Projectile", "Interactive",
+        };
+
+        public static int NameToLayer(string name) => Array.IndexOf(Names, name) is var i && i >= 0 && name != "" ? i : -1;
+        public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
+        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
+    }
+
+    public class PhysicsMaterial2D : Object
+    {
+        public float friction = 0.4f;
+        public float bounciness;
+    }
+
+    public struct RaycastHit2D
+    {
+        public Vector2 centroid { get; set; }
+        public Vector2 point { get; set; }
+        public Vector2 normal { get; set; }
+        public float distance { get; set; }
+        public float fraction { get; set; }
+        public Collider2D collider { get; internal set; }
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public Transform transform => collider != null ? collider.transform : null;
+
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
+    }
+
+    public struct ContactPoint2D
+    {
+        public Vector2 point { get; internal set; }
+        public Vector2 normal { get; internal set; }
+        public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
+    }
+
+    public class Collision2D
+    {
+        public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public Transform transform => collider != null ? collider.transform : null;
+        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public ContactPoint2D[] contacts { get; internal set; } = new ContactPoint2D[0];
+        public Vector2 relativeVelocity { get; internal set; }
+        public bool enabled => true;
+    }
+
+    public class Rigidbody2D : Component
+    {
+        internal Vector2 _force;
+        internal float _torque;
+        /// Set by each step: inverse mass and inertia (0 unless dynamic), world centre of mass, the step it is live in.
+        internal float _im, _ii;
+        internal Vector2 _com;
+        internal int _stamp;
+        Vector2 _centerOfMass;
+        bool _centerOfMassSet;
+        float _inertia = -1f;
+
+        public float mass = 1f;
+        public float drag;
+        public float angularDrag = 0.05f;
+        public float gravityScale = 1f;
+        public bool isKinematic;
+        public bool freezeRotation;
+        public bool simulated = true;
+        public Vector2 velocity;
+        /// Degrees per second, as in Unity.
+        public float angularVelocity;
+
+        public Rigidbody2D() { Physics2DWorld.Bodies.Add(this); }
+
+        public Vector2 position
+        {
+            get => transform.position;
+            set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+        }
+
+        public float rotation
+        {
+            get => transform.eulerAngles.z;
+            set => transform.rotation = Quaternion.Euler(0, 0, value);
+        }
+
+        public Vector2 centerOfMass
+        {
+            get => _centerOfMassSet ? _centerOfMass : Vector2.zero;
+            set { _centerOfMass = value; _centerOfMassSet = true; }
+        }
+
+        public Vector2 worldCenterOfMass => transform.TransformPoint(centerOfMass);
+
+        public float inertia
+        {
+            get => _inertia >= 0f ? _inertia : Physics2DWorld.DefaultInertia(this);
+            set => _inertia = value;
+        }
+
+        public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
+        public void AddForce(Vector2 force, ForceMode2D mode)
+        {
+            if (mode == ForceMode2D.Impulse) velocity += force / mass;
+            else _force += force;
+        }
+
+        public void AddForceAtPosition(Vector2 force, Vector2 position) => AddForceAtPosition(force, position, ForceMode2D.Force);
+        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode)
+        {
+            AddForce(force, mode);
+            var r = position - worldCenterOfMass;
+            var torque = r.x * force.y - r.y * force.x;
+            if (mode == ForceMode2D.Impulse) angularVelocity += torque / Mathf.Max(inertia, 1e-6f) * Mathf.Rad2Deg;
+            else _torque += torque;
+        }
+
+        public void AddTorque(float torque) => AddTorque(torque, ForceMode2D.Force);
+        public void AddTorque(float torque, ForceMode2D mode)
+        {
+            if (mode == ForceMode2D.Impulse) angularVelocity += torque / Mathf.Max(inertia, 1e-6f) * Mathf.Rad2Deg;
+            else _torque += torque;
+        }
+
+        public void MovePosition(Vector2 p) => position = p;
+        public void MoveRotation(float angle) => rotation = angle;
+        public bool IsSleeping() => false;
+        public void WakeUp() { }
+        public Vector2 GetPointVelocity(Vector2 worldPoint)
+        {
+            var r = worldPoint - worldCenterOfMass;
+            return velocity + new Vector2(-r.y, r.x) * angularVelocity * Mathf.Deg2Rad;
+        }
+    }
+
+    public abstract class Collider2D : Behaviour
+    {
+        public bool isTrigger;
+        public Vector2 offset;
+        public PhysicsMaterial2D sharedMaterial;
+        internal int _version;
+        Shape _shape;
+        readonly List<(Transform t, Vector3 p, Quaternion q, Vector3 s)> _pose = new List<(Transform, Vector3, Quaternion, Vector3)>();
+        Vector2 _keyOffset, _keySize;
+        int _keyVersion;
+
+        protected Collider2D() { Physics2DWorld.Colliders.Add(this); }
+
+        public Rigidbody2D attachedRigidbody
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parent)
+                {
+                    var body = t.GetComponent<Rigidbody2D>();
+                    if (body != null) return body;
+                }
+                return null;
+            }
+        }
+
+        /// The shape in world space, rebuilt only when a transform up the hierarchy or the geometry changed.
+        internal Shape WorldShape()
+        {
+            if (_shape == null || !PoseUnchanged())
+            {
+                _shape = BuildShape();
+                _pose.Clear();
+                for (var t = transform; t != null; t = t._parent) _pose.Add((t, t.localPosition, t.localRotation, t.localScale));
+                (_keyOffset, _keySize, _keyVersion) = (offset, Size, _version);
+            }
+            return _shape;
+        }
+
+        bool PoseUnchanged()
+        {
+            if (!offset.Equals(_keyOffset) || !Size.Equals(_keySize) || _version != _keyVersion) return false;
+            var i = 0;
+            for (var t = transform; t != null; t = t._parent, i++)
+            {
+                if (i >= _pose.Count) return false;
+                var (kt, kp, kq, ks) = _pose[i];
+                var q = t.localRotation;
+                if (!ReferenceEquals(kt, t) || !t.localPosition.Equals(kp) || !t.localScale.Equals(ks) ||
+                    q.x != kq.x || q.y != kq.y || q.z != kq.z || q.w != kq.w) return false;
+            }
+            return i == _pose.Count;
+        }
+
+        internal abstract Shape BuildShape();
+        internal virtual Vector2 Size => Vector2.zero;
+
+        public Bounds bounds
+        {
+            get
+            {
+                var r = WorldShape().Bounds;
+                return new Bounds(new Vector3(r.center.x, r.center.y, transform.position.z), new Vector3(r.width, r.height, 0));
+            }
+        }
+
+        public bool OverlapPoint(Vector2 point) => WorldShape().Contains(point);
+        public bool IsTouching(Collider2D other) => Physics2DWorld.Touching(this, other);
+    }
+
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius = 0.5f;
+        internal override Vector2 Size => new Vector2(radius, 0f);
+
+        internal override Shape BuildShape()
+        {
+            var s = transform.lossyScale;
+            return Shape.Circle(transform.TransformPoint(offset), radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)));
+        }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+        internal override Vector2 Size => size;
+
+        internal override Shape BuildShape()
+        {
+            var h = size / 2f;
+            return Shape.Polygon(new[]
+            {
+                (Vector2)transform.TransformPoint(offset + new Vector2(-h.x, -h.y)),
+                (Vector2)transform.TransformPoint(offset + new Vector2(h.x, -h.y)),
+                (Vector2)transform.TransformPoint(offset + new Vector2(h.x, h.y)),
+                (Vector2)transform.TransformPoint(offset + new Vector2(-h.x, h.y)),
+            });
+        }
+    }
+
+    public class PolygonCollider2D : Collider2D
+    {
+        List<Vector2[]> _paths = new List<Vector2[]> { new Vector2[0] };
+
+        public Vector2[] points { get => GetPath(0); set => SetPath(0, value); }
+        public int pathCount { get => _paths.Count; set { _version++; while (_paths.Count < value) _paths.Add(new Vector2[0]); if (_paths.Count > value) _paths.RemoveRange(value, _paths.Count - value); } }
+        public Vector2[] GetPath(int index) => (Vector2[])_paths[index].Clone();
+        public void SetPath(int index, Vector2[] path)
+        {
+            if (index >= _paths.Count) pathCount = index + 1;
+            _paths[index] = (Vector2[])path.Clone();
+            _version++;
+        }
+
+        internal override Shape BuildShape() =>
+            Shape.Polygons(_paths.Select(p => p.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray()));
+    }
+
+    public class EdgeCollider2D : Collider2D
+    {
+        Vector2[] _points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
+
+        public Vector2[] points { get => (Vector2[])_points.Clone(); set { _points = (Vector2[])value.Clone(); _version++; } }
+        public int pointCount => _points.Length;
+        public int edgeCount => Mathf.Max(0, _points.Length - 1);
+
+        internal override Shape BuildShape() =>
+            Shape.Chain(_points.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray());
+    }
+
+    /// Joints are data only.
+    public class Joint2D : Behaviour
+    {
+        public Rigidbody2D connectedBody;
+        public bool enableCollision;
+    }
+
+    public class AnchoredJoint2D : Joint2D
+    {
+        public Vector2 anchor;
+        public Vector2 connectedAnchor;
+        public bool autoConfigureConnectedAnchor;
+    }
+
+    public class HingeJoint2D : AnchoredJoint2D
+    {
+        public bool useLimits;
+        public bool useMotor;
+    }
+
+    public static class Physics2D
+    {
+        public static Vector2 gravity = new Vector2(0, -9.81f);
+        public static bool queriesStartInColliders = true;
+        public static bool queriesHitTriggers = true;
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        public const int AllLayers = -1;
+
+        /// The layer collision matrix of the project's physics settings.
+        public static void IgnoreLayerCollision(int a, int b, bool ignore = true) => Physics2DWorld.IgnoreLayers(a, b, ignore);
+        public static bool GetIgnoreLayerCollision(int a, int b) => Physics2DWorld.LayersIgnored(a, b);
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+            Physics2DWorld.Cast(origin, direction, distance, layerMask, 0f, null);
+
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+            Physics2DWorld.Cast(origin, direction, distance, layerMask, radius, null);
+
+        public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+            Physics2DWorld.Cast(origin, direction, distance, layerMask, 0f, Shape.Box(origin, size, angle));
+
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
+            OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
+
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers) =>
+            Physics2DWorld.Overlap(point, radius, layerMask).ToArray();
+
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) =>
+            Physics2DWorld.Overlap(point, 0f, layerMask).FirstOrDefault();
+    }
+}

@@ -1,0 +1,217 @@
+// Stand-in for the Unity engine (UnityEngine.dll): the transform hierarchy.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum Space { World, Self }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform _parent;
+        internal readonly List<Transform> _children = new List<Transform>();
+        Vector3 _localPosition;
+        Quaternion _localRotation = Quaternion.identity;
+        Vector3 _localScale = Vector3.one;
+
+        internal Transform() { }
+
+        internal void CopyTo(Transform t)
+        {
+            t._localPosition = _localPosition;
+            t._localRotation = _localRotation;
+            t._localScale = _localScale;
+        }
+
+        internal void ConvertTo(Transform t)
+        {
+            CopyTo(t);
+            var go = gameObject;
+            t.Attach(go);
+            t._parent = _parent;
+            if (_parent != null) _parent._children[_parent._children.IndexOf(this)] = t;
+            foreach (var c in _children) { c._parent = t; t._children.Add(c); }
+            _children.Clear();
+            go._components[go._components.IndexOf(this)] = t;
+            go._transform = t;
+        }
+
+        public Transform parent
+        {
+            get => _parent;
+            set => SetParent(value, true);
+        }
+
+        public void SetParent(Transform p) => SetParent(p, true);
+
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == _parent) return;
+            var pos = position;
+            var rot = rotation;
+            var scale = lossyScale;
+            if (_parent != null) _parent._children.Remove(this);
+            _parent = p;
+            if (p != null) p._children.Add(this);
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                var ps = p != null ? p.lossyScale : Vector3.one;
+                _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            Engine.RefreshActivation(gameObject);
+        }
+
+        static float Div(float a, float b) => b == 0f ? 0f : a / b;
+
+        public Transform root => _parent == null ? this : _parent.root;
+        public int childCount => _children.Count;
+        public Transform GetChild(int i) => _children[i];
+        public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
+        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
+        public void SetSiblingIndex(int i)
+        {
+            if (_parent == null) return;
+            _parent._children.Remove(this);
+            _parent._children.Insert(Mathf.Clamp(i, 0, _parent._children.Count), this);
+        }
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+
+        public Transform Find(string n)
+        {
+            var parts = n.Split('/');
+            var t = this;
+            foreach (var part in parts)
+            {
+                t = t._children.Find(c => c.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+
+        public bool IsChildOf(Transform p)
+        {
+            for (var t = this; t != null; t = t._parent)
+                if (t == p) return true;
+            return false;
+        }
+
+        #region Local and world values
+
+        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
+        public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
+        public Vector3 localScale { get => _localScale; set => _localScale = value; }
+        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
+
+        public Vector3 position
+        {
+            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
+            set => _localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
+        }
+
+        public Quaternion rotation
+        {
+            get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
+            set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
+        }
+
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+
+        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+
+        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            var local = _localRotation * Vector3.Scale(_localScale, p) + _localPosition;
+            return _parent == null ? local : _parent.TransformPoint(local);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            if (_parent != null) p = _parent.InverseTransformPoint(p);
+            var v = Quaternion.Inverse(_localRotation) * (p - _localPosition);
+            return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
+        }
+
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
+        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
+
+        public void Translate(Vector3 t) => position += rotation * t;
+        public void Translate(Vector3 t, Space space) => position += space == Space.Self ? rotation * t : t;
+        public void Rotate(Vector3 euler) => _localRotation = _localRotation * Quaternion.Euler(euler);
+        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+        public void Rotate(Vector3 euler, Space space)
+        {
+            if (space == Space.Self) Rotate(euler);
+            else rotation = Quaternion.Euler(euler) * rotation;
+        }
+        public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
+
+        #endregion
+    }
+
+    public sealed class RectTransform : Transform
+    {
+        public enum Axis { Horizontal, Vertical }
+        public enum Edge { Left, Right, Top, Bottom }
+
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta = new Vector2(100, 100);
+        public Vector2 anchoredPosition
+        {
+            get => localPosition;
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
+
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
+            set
+            {
+                var d = value - offsetMin;
+                sizeDelta -= d;
+                anchoredPosition += Vector2.Scale(d, Vector2.one - pivot);
+            }
+        }
+
+        public Vector2 offsetMax
+        {
+            get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
+            set
+            {
+                var d = value - offsetMax;
+                sizeDelta += d;
+                anchoredPosition += Vector2.Scale(d, pivot);
+            }
+        }
+
+        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            var s = sizeDelta;
+            s[(int)axis] = size;
+            sizeDelta = s;
+        }
+
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            var axis = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
+            var s = sizeDelta;
+            s[axis] = size;
+            sizeDelta = s;
+            var p = anchoredPosition;
+            p[axis] = edge == Edge.Left || edge == Edge.Bottom ? inset + size * pivot[axis] : -inset - size * (1 - pivot[axis]);
+            anchoredPosition = p;
+        }
+    }
+}
