@@ -1,3 +1,4 @@
+using Nimbus.MapEditing;
 using UnityEngine;
 
 /// <summary>
@@ -9,5 +10,7 @@ public static class Scenes
     {
         Host.RegisterScene("Intro", MenuScene.Create);
         Host.RegisterScene("Main Menu", MenuScene.Create);
+        var maps = MapList.GetMaps();
+        Host.RegisterScene(maps[0], MapScene.Hills);
     }
 }

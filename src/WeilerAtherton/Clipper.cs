@@ -41,19 +41,23 @@ namespace WeilerAtherton
 		private List<Polygon> Run(Polygon subject, Polygon clip, out bool hadIntersections)
 		{
 			hadIntersections = false;
-			var a = subject.BoundingRect;
-			var b = clip.BoundingRect;
-			if (a.xMin > b.xMax + Epsilon || b.xMin > a.xMax + Epsilon || a.yMin > b.yMax + Epsilon || b.yMin > a.yMax + Epsilon)
+			if (!Near(subject.BoundingRect.min, subject.BoundingRect.max, clip.BoundingRect))
 				return Untouched(subject, clip);
 
-			var loops = Split(subject.Vertices, clip.Vertices);
+			var loops = Split(subject, clip);
 
-			var inSubject = new HashSet<int>(loops[0]);
-			hadIntersections = loops[1].Exists(inSubject.Contains);
+			// nodes on both borders
+			var inSubject = new bool[_nodes.Count];
+			var shared = new bool[_nodes.Count];
+			foreach (var node in loops[0])
+				inSubject[node] = true;
+			foreach (var node in loops[1])
+				hadIntersections |= shared[node] = inSubject[node];
+
 			if (!hadIntersections)
 				return Untouched(subject, clip);
 
-			return Trace(Classify(loops, new[] { subject.Area < 0, clip.Area < 0 }));
+			return Trace(Classify(loops, new[] { subject.Area < 0, clip.Area < 0 }, shared));
 		}
 
 		/// <summary>
@@ -82,14 +86,15 @@ namespace WeilerAtherton
 		/// <summary>
 		/// Node loops of both polygons, with the points where their borders cross or touch inserted
 		/// </summary>
-		private List<int>[] Split(Vector2[] subject, Vector2[] clip)
+		private List<int>[] Split(Polygon subjectPolygon, Polygon clipPolygon)
 		{
-			var nodesA = new int[subject.Length];
-			var nodesB = new int[clip.Length];
-			for (int i = 0; i < subject.Length; i++)
-				nodesA[i] = Node(subject[i]);
-			for (int j = 0; j < clip.Length; j++)
-				nodesB[j] = Node(clip[j]);
+			var subject = subjectPolygon.Vertices;
+			var clip = clipPolygon.Vertices;
+			var clipBounds = clipPolygon.BoundingRect;
+
+			// only vertices near the other polygon can meet it, the others need not be looked up
+			var nodesA = Nodes(subject, clipBounds);
+			var nodesB = Nodes(clip, subjectPolygon.BoundingRect);
 
 			var splitsA = new List<KeyValuePair<double, int>>[subject.Length];
 			var splitsB = new List<KeyValuePair<double, int>>[clip.Length];
@@ -98,14 +103,15 @@ namespace WeilerAtherton
 			{
 				var p = subject[i];
 				var q = subject[(i + 1) % subject.Length];
+				if (!Near(p, q, clipBounds))
+					continue;
 
 				for (int j = 0; j < clip.Length; j++)
 				{
 					var r = clip[j];
 					var s = clip[(j + 1) % clip.Length];
 
-					if (Mathf.Min(p.x, q.x) > Mathf.Max(r.x, s.x) + Epsilon || Mathf.Min(r.x, s.x) > Mathf.Max(p.x, q.x) + Epsilon ||
-						Mathf.Min(p.y, q.y) > Mathf.Max(r.y, s.y) + Epsilon || Mathf.Min(r.y, s.y) > Mathf.Max(p.y, q.y) + Epsilon)
+					if (!Near(p, q, Rect.MinMaxRect(Mathf.Min(r.x, s.x), Mathf.Min(r.y, s.y), Mathf.Max(r.x, s.x), Mathf.Max(r.y, s.y))))
 						continue;
 
 					// touching: a start point lies on the other edge (the end points are the next edges' start points)
@@ -138,6 +144,24 @@ namespace WeilerAtherton
 			return new[] { Loop(nodesA, splitsA), Loop(nodesB, splitsB) };
 		}
 
+		private int[] Nodes(Vector2[] vertices, Rect otherBounds)
+		{
+			var nodes = new int[vertices.Length];
+			for (int i = 0; i < vertices.Length; i++)
+			{
+				var v = vertices[i];
+				if (!Near(v, v, otherBounds))
+				{
+					nodes[i] = _nodes.Count;
+					_nodes.Add(v);
+				}
+				else
+					nodes[i] = Node(v);
+			}
+
+			return nodes;
+		}
+
 		/// <summary>
 		/// The node at p: an existing node closer than Epsilon, or a new one
 		/// </summary>
@@ -167,6 +191,15 @@ namespace WeilerAtherton
 			_nodes.Add(p);
 
 			return _nodes.Count - 1;
+		}
+
+		/// <summary>
+		/// True if the bounds of segment pq and the rect are closer than Epsilon
+		/// </summary>
+		private static bool Near(Vector2 p, Vector2 q, Rect rect)
+		{
+			return Mathf.Min(p.x, q.x) <= rect.xMax + Epsilon && Mathf.Max(p.x, q.x) >= rect.xMin - Epsilon &&
+				Mathf.Min(p.y, q.y) <= rect.yMax + Epsilon && Mathf.Max(p.y, q.y) >= rect.yMin - Epsilon;
 		}
 
 		private static bool OnSegment(Vector2 point, Vector2 a, Vector2 b, out double t)
@@ -258,13 +291,18 @@ namespace WeilerAtherton
 		/// All edges of both loops, marked kept when the result's region is on their left and not on their right
 		/// (an operand's region is always on the left of its own edges)
 		/// </summary>
-		private List<Edge> Classify(List<int>[] loops, bool[] inverted)
+		private List<Edge> Classify(List<int>[] loops, bool[] inverted, bool[] shared)
 		{
+			// edges between shared nodes, which may coincide, with the loops they belong to
 			var owners = new Dictionary<long, int>();
 			for (int k = 0; k < 2; k++)
 				for (int i = 0; i < loops[k].Count; i++)
 				{
-					var key = Key(loops[k][i], loops[k][(i + 1) % loops[k].Count]);
+					int from = loops[k][i], to = loops[k][(i + 1) % loops[k].Count];
+					if (!shared[from] || !shared[to])
+						continue;
+
+					var key = Key(from, to);
 					int bits;
 					owners.TryGetValue(key, out bits);
 					owners[key] = bits | 1 << k;
@@ -278,16 +316,19 @@ namespace WeilerAtherton
 			{
 				var loop = loops[k];
 				var other = 1 << (1 - k);
-				var otherPoints = loops[1 - k].ConvertAll(n => _nodes[n]);
+				var otherPoints = loops[1 - k].ConvertAll(n => _nodes[n]).ToArray();
 				var firstInside = false;
 				var wasInside = false;
 
 				for (int i = 0; i < loop.Count; i++)
 				{
 					var edge = new Edge { From = loop[i], To = loop[(i + 1) % loop.Count] };
-					int same, opposite;
-					owners.TryGetValue(Key(edge.From, edge.To), out same);
-					owners.TryGetValue(Key(edge.To, edge.From), out opposite);
+					int same = 0, opposite = 0;
+					if (shared[edge.From] && shared[edge.To])
+					{
+						owners.TryGetValue(Key(edge.From, edge.To), out same);
+						owners.TryGetValue(Key(edge.To, edge.From), out opposite);
+					}
 
 					// the other operand's region on each side: from its coinciding edges, else from the midpoint
 					bool left, right;
@@ -324,9 +365,9 @@ namespace WeilerAtherton
 			return edges;
 		}
 
-		private static long Key(int from, int to)
+		private long Key(int from, int to)
 		{
-			return (long) from << 32 | (uint) to;
+			return (long) from * _nodes.Count + to;
 		}
 
 		/// <summary>
@@ -342,7 +383,7 @@ namespace WeilerAtherton
 			return _operation == Polygon.Operation.Intersection ? a && b : a || b;
 		}
 
-		private static bool InRegion(IList<Vector2> points, bool inverted, Vector2 p)
+		private static bool InRegion(Vector2[] points, bool inverted, Vector2 p)
 		{
 			return (Polygon.Winding(points, p) != 0) != inverted;
 		}

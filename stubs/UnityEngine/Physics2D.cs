@@ -71,7 +71,7 @@ namespace UnityEngine
         /// Set by each step: inverse mass and inertia (0 unless dynamic), world centre of mass, the step it is live in.
         internal float _im, _ii;
         internal Vector2 _com;
-        internal int _stamp;
+        internal int _stamp, _shifted;
         Vector2 _centerOfMass;
         bool _centerOfMassSet;
         float _inertia = -1f;
@@ -87,7 +87,7 @@ namespace UnityEngine
         /// Degrees per second, as in Unity.
         public float angularVelocity;
 
-        public Rigidbody2D() { Physics2DWorld.Bodies.Add(this); }
+        public Rigidbody2D() { Physics2DWorld.Bodies.Add(this); Physics2DWorld.BodyGeneration++; }
 
         public Vector2 position
         {
@@ -155,13 +155,32 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector2 offset;
         public PhysicsMaterial2D sharedMaterial;
-        internal int _version;
+        /// Where the world keeps it (Physics2DWorld.Slot), the last query that saw it, and the shape it was filed under.
+        internal int _slot, _query;
+        internal bool _moved;
+        internal Shape _filed;
+        int _version, _keyVersion, _bodyGeneration = -1;
         Shape _shape;
-        readonly List<(Transform t, Vector3 p, Quaternion q, Vector3 s)> _pose = new List<(Transform, Vector3, Quaternion, Vector3)>();
-        Vector2 _keyOffset, _keySize;
-        int _keyVersion;
+        Rigidbody2D _body;
+        /// The transforms from this one up to the root, and their local values, then offset and Size, when the shape was built.
+        Transform[] _chain = new Transform[0];
+        float[] _key = new float[0];
 
-        protected Collider2D() { Physics2DWorld.Colliders.Add(this); }
+        protected Collider2D() { Physics2DWorld.Register(this); }
+
+        /// The geometry changed: refile it.
+        internal void Reshaped() { _version++; Physics2DWorld.Refile(this); }
+
+        /// attachedRigidbody, cached while the hierarchy (as of the last WorldShape) and the set of bodies stay the same.
+        internal Rigidbody2D Body
+        {
+            get
+            {
+                if (_bodyGeneration != Physics2DWorld.BodyGeneration || !ReferenceEquals(_body, null) && _body._destroyed)
+                    (_body, _bodyGeneration) = (attachedRigidbody, Physics2DWorld.BodyGeneration);
+                return _body;
+            }
+        }
 
         public Rigidbody2D attachedRigidbody
         {
@@ -179,29 +198,34 @@ namespace UnityEngine
         /// The shape in world space, rebuilt only when a transform up the hierarchy or the geometry changed.
         internal Shape WorldShape()
         {
-            if (_shape == null || !PoseUnchanged())
-            {
-                _shape = BuildShape();
-                _pose.Clear();
-                for (var t = transform; t != null; t = t._parent) _pose.Add((t, t.localPosition, t.localRotation, t.localScale));
-                (_keyOffset, _keySize, _keyVersion) = (offset, Size, _version);
-            }
+            if (_shape != null && PoseUnchanged()) return _shape;
+            _shape = BuildShape();
+            var chain = new List<Transform>();
+            for (var t = transform; t != null; t = t._parent) chain.Add(t);
+            _chain = chain.ToArray();
+            _key = chain.SelectMany(t => new[] { t.localPosition.x, t.localPosition.y, t.localPosition.z, t.localRotation.x, t.localRotation.y,
+                t.localRotation.z, t.localRotation.w, t.localScale.x, t.localScale.y, t.localScale.z }).Concat(new[] { offset.x, offset.y, Size.x, Size.y }).ToArray();
+            (_keyVersion, _bodyGeneration) = (_version, -1);
             return _shape;
         }
 
         bool PoseUnchanged()
         {
-            if (!offset.Equals(_keyOffset) || !Size.Equals(_keySize) || _version != _keyVersion) return false;
-            var i = 0;
-            for (var t = transform; t != null; t = t._parent, i++)
+            var k = _key;
+            var j = _chain.Length * 10;
+            Vector2 o = offset, s = Size;
+            if (_version != _keyVersion || o.x != k[j] || o.y != k[j + 1] || s.x != k[j + 2] || s.y != k[j + 3]) return false;
+            var t = transform;
+            for (var i = 0; i < _chain.Length; i++, t = t._parent)
             {
-                if (i >= _pose.Count) return false;
-                var (kt, kp, kq, ks) = _pose[i];
+                if (!ReferenceEquals(t, _chain[i])) return false;
+                Vector3 p = t.localPosition, c = t.localScale;
                 var q = t.localRotation;
-                if (!ReferenceEquals(kt, t) || !t.localPosition.Equals(kp) || !t.localScale.Equals(ks) ||
-                    q.x != kq.x || q.y != kq.y || q.z != kq.z || q.w != kq.w) return false;
+                j = i * 10;
+                if (p.x != k[j] || p.y != k[j + 1] || p.z != k[j + 2] || q.x != k[j + 3] || q.y != k[j + 4] || q.z != k[j + 5] || q.w != k[j + 6] ||
+                    c.x != k[j + 7] || c.y != k[j + 8] || c.z != k[j + 9]) return false;
             }
-            return i == _pose.Count;
+            return ReferenceEquals(t, null);
         }
 
         internal abstract Shape BuildShape();
@@ -255,13 +279,13 @@ namespace UnityEngine
         List<Vector2[]> _paths = new List<Vector2[]> { new Vector2[0] };
 
         public Vector2[] points { get => GetPath(0); set => SetPath(0, value); }
-        public int pathCount { get => _paths.Count; set { _version++; while (_paths.Count < value) _paths.Add(new Vector2[0]); if (_paths.Count > value) _paths.RemoveRange(value, _paths.Count - value); } }
+        public int pathCount { get => _paths.Count; set { Reshaped(); while (_paths.Count < value) _paths.Add(new Vector2[0]); if (_paths.Count > value) _paths.RemoveRange(value, _paths.Count - value); } }
         public Vector2[] GetPath(int index) => (Vector2[])_paths[index].Clone();
         public void SetPath(int index, Vector2[] path)
         {
             if (index >= _paths.Count) pathCount = index + 1;
             _paths[index] = (Vector2[])path.Clone();
-            _version++;
+            Reshaped();
         }
 
         internal override Shape BuildShape() =>
@@ -272,7 +296,7 @@ namespace UnityEngine
     {
         Vector2[] _points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
 
-        public Vector2[] points { get => (Vector2[])_points.Clone(); set { _points = (Vector2[])value.Clone(); _version++; } }
+        public Vector2[] points { get => (Vector2[])_points.Clone(); set { _points = (Vector2[])value.Clone(); Reshaped(); } }
         public int pointCount => _points.Length;
         public int edgeCount => Mathf.Max(0, _points.Length - 1);
 

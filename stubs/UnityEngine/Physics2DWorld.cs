@@ -124,7 +124,8 @@ namespace UnityEngine
         {
             t = 0f;
             normal = -d;
-            if ((Solid || radius > 0f) && Distance(o) <= radius) return Physics2D.queriesStartInColliders;
+            if ((Solid || radius > 0f) && o.x >= Bounds.xMin - radius && o.x <= Bounds.xMax + radius && o.y >= Bounds.yMin - radius &&
+                o.y <= Bounds.yMax + radius && Distance(o) <= radius) return Physics2D.queriesStartInColliders;
             var best = float.MaxValue;
             if (Type == Kind.Circle)
             {
@@ -197,11 +198,21 @@ namespace UnityEngine
         const float Skin = 0.001f, Slop = 0.005f, MaxCorrection = 0.2f, BounceThreshold = 1f;
         const int VelocityIterations = 8, PositionIterations = 2;
 
-        /// Every collider and body made (their constructors add them); the destroyed are dropped at each step.
-        public static readonly List<Collider2D> Colliders = new List<Collider2D>();
+        /// Every body made (its constructor adds it); the destroyed are dropped at each step.
         public static readonly List<Rigidbody2D> Bodies = new List<Rigidbody2D>();
+        public static int BodyGeneration;
         static readonly bool[,] _ignored = new bool[32, 32];
-        static int _stamp;
+        static int _stamp, _query, _polledFrame = -1, _checked;
+
+        /// Colliders are filed: static ones (no body) in a grid, assumed still (a few are checked each frame, and one
+        /// that moved or gained a body becomes a mover); those on bodies in a grid of movers, refiled each frame and
+        /// after each step; new or reshaped ones wait as pending, and every query looks at them. Prefab colliders are
+        /// dropped. A query checks the colliders filed in the cells it crosses: a body that game code moved is seen
+        /// at its new place if the query meets its old one, else from the next frame.
+        public enum Slot { Pending, Static, Mover, Dropped }
+        static readonly List<Collider2D> _pending = new List<Collider2D>(), _statics = new List<Collider2D>(), _movers = new List<Collider2D>();
+        static readonly List<Collider2D> _found = new List<Collider2D>();
+        static readonly Grid _staticGrid = new Grid(), _moverGrid = new Grid();
         static readonly List<Rigidbody2D> _live = new List<Rigidbody2D>();
         static readonly List<Entry> _entries = new List<Entry>();
         static readonly List<Pair> _pairs = new List<Pair>();
@@ -226,6 +237,150 @@ namespace UnityEngine
         public static void IgnoreLayers(int a, int b, bool ignore) { _ignored[a, b] = ignore; _ignored[b, a] = ignore; }
         public static bool LayersIgnored(int a, int b) => _ignored[a & 31, b & 31];
 
+        public static void Register(Collider2D c) => _pending.Add(c);
+
+        public static void Refile(Collider2D c)
+        {
+            if (c._slot != (int)Slot.Static) return;
+            c._slot = (int)Slot.Pending;
+            _pending.Add(c);
+        }
+
+        static bool Dead(Collider2D c) => c._destroyed || c.gameObject._destroyed;
+
+        /// Once a frame: checks some statics, files the pending, refiles the movers.
+        static void Poll()
+        {
+            if (_polledFrame == Time.frameCount) return;
+            _polledFrame = Time.frameCount;
+            var rebuild = _statics.RemoveAll(c => c._slot != (int)Slot.Static || Dead(c)) > 0;
+            for (var n = 0; n < Mathf.Min(64, _statics.Count); n++)
+            {
+                var c = _statics[_checked = (_checked + 1) % _statics.Count];
+                if (ReferenceEquals(c.WorldShape(), c._filed) && ReferenceEquals(c.Body, null)) continue;
+                c._moved = rebuild = true;
+                c._slot = (int)Slot.Mover;
+                _movers.Add(c);
+            }
+            if (rebuild) _statics.RemoveAll(c => c._slot != (int)Slot.Static);
+            foreach (var c in _pending)
+            {
+                if (Dead(c) || c._slot != (int)Slot.Pending) continue;
+                if (!c.gameObject.scene.IsValid()) c._slot = (int)Slot.Dropped;
+                else if (c._moved || !ReferenceEquals(c.Body, null)) { c._slot = (int)Slot.Mover; _movers.Add(c); }
+                else { c._slot = (int)Slot.Static; c._filed = c.WorldShape(); _statics.Add(c); rebuild = true; }
+            }
+            _pending.Clear();
+            if (rebuild) _staticGrid.Build(_statics);
+            RefileMovers();
+        }
+
+        static void RefileMovers()
+        {
+            _movers.RemoveAll(Dead);
+            foreach (var c in _movers) c._filed = c.WorldShape();
+            _moverGrid.Build(_movers);
+        }
+
+        /// Colliders filed into square cells by the bounds of their _filed shape.
+        sealed class Grid
+        {
+            Collider2D[][] _cells = new Collider2D[1][];
+            Rect _rect;
+            float _size = 1f;
+            int _nx = 1, _ny = 1;
+
+            public void Build(List<Collider2D> colliders)
+            {
+                _rect = colliders.Count == 0 ? new Rect() : colliders.Select(c => c._filed.Bounds).Aggregate((a, b) =>
+                    Rect.MinMaxRect(Mathf.Min(a.xMin, b.xMin), Mathf.Min(a.yMin, b.yMin), Mathf.Max(a.xMax, b.xMax), Mathf.Max(a.yMax, b.yMax)));
+                _size = Mathf.Max(0.25f, Mathf.Sqrt(_rect.width * _rect.height / Mathf.Max(1, colliders.Count)), Mathf.Max(_rect.width, _rect.height) / 256f);
+                _nx = Mathf.Max(1, Mathf.CeilToInt(_rect.width / _size));
+                _ny = Mathf.Max(1, Mathf.CeilToInt(_rect.height / _size));
+                var lists = new List<Collider2D>[_nx * _ny];
+                foreach (var c in colliders)
+                {
+                    Cells(c._filed.Bounds, out var x0, out var y0, out var x1, out var y1);
+                    for (var x = x0; x <= x1; x++)
+                        for (var y = y0; y <= y1; y++)
+                            (lists[x * _ny + y] ??= new List<Collider2D>()).Add(c);
+                }
+                _cells = lists.Select(l => l?.ToArray()).ToArray();
+            }
+
+            void Cells(Rect r, out int x0, out int y0, out int x1, out int y1)
+            {
+                x0 = Mathf.Clamp(Mathf.FloorToInt((r.xMin - _rect.xMin) / _size), 0, _nx - 1);
+                y0 = Mathf.Clamp(Mathf.FloorToInt((r.yMin - _rect.yMin) / _size), 0, _ny - 1);
+                x1 = Mathf.Clamp(Mathf.FloorToInt((r.xMax - _rect.xMin) / _size), 0, _nx - 1);
+                y1 = Mathf.Clamp(Mathf.FloorToInt((r.yMax - _rect.yMin) / _size), 0, _ny - 1);
+            }
+
+            /// Adds to _found those filed in the cells r meets that are in the slot and on the layers of mask, once each per query.
+            public void Gather(Rect r, int mask, Slot slot)
+            {
+                if (!Shape.Touch(r, _rect)) return;
+                Cells(r, out var x0, out var y0, out var x1, out var y1);
+                for (var x = x0; x <= x1; x++)
+                    for (var y = y0; y <= y1; y++)
+                    {
+                        var cell = _cells[x * _ny + y];
+                        if (cell == null) continue;
+                        for (var i = 0; i < cell.Length; i++)
+                        {
+                            var c = cell[i];
+                            if (c._query == _query) continue;
+                            c._query = _query;
+                            if (c._slot == (int)slot && (mask & 1 << c.gameObject.layer) != 0) _found.Add(c);
+                        }
+                    }
+            }
+
+            /// Along a ray, in pieces of two cells, so that a long diagonal does not gather a whole rectangle.
+            public void Gather(Vector2 o, Vector2 d, float length, float pad, int mask, Slot slot)
+            {
+                if (!Clip(o, d, length, _rect, pad, out var start, out var end)) return;
+                for (var s = start; s <= end; s += 2f * _size)
+                {
+                    Vector2 a = o + d * s, b = o + d * Mathf.Min(end, s + 2f * _size);
+                    Gather(Rect.MinMaxRect(Mathf.Min(a.x, b.x) - pad, Mathf.Min(a.y, b.y) - pad, Mathf.Max(a.x, b.x) + pad, Mathf.Max(a.y, b.y) + pad), mask, slot);
+                }
+            }
+        }
+
+        /// The shape as filed for a static, else checked now.
+        static Shape ShapeOf(Collider2D c) => c._slot == (int)Slot.Static ? c._filed : c.WorldShape();
+
+        /// A static a query is about to use is checked: one that moved is used as it is now, and refiled as a mover.
+        static Shape Checked(Collider2D c, Shape s)
+        {
+            if (c._slot != (int)Slot.Static || ReferenceEquals(s = c.WorldShape(), c._filed)) return s;
+            c._moved = true;
+            c._slot = (int)Slot.Pending;
+            _pending.Add(c);
+            return s;
+        }
+
+        /// The colliders a query over r (or along a ray) may meet: those filed near it, and the pending.
+        static List<Collider2D> Candidates(int mask, Rect r, Vector2 origin = default, Vector2 dir = default, float length = 0f, float pad = 0f)
+        {
+            Poll();
+            _query++;
+            _found.Clear();
+            if (length > 0f)
+            {
+                _staticGrid.Gather(origin, dir, length, pad, mask, Slot.Static);
+                _moverGrid.Gather(origin, dir, length, pad, mask, Slot.Mover);
+            }
+            else
+            {
+                _staticGrid.Gather(r, mask, Slot.Static);
+                _moverGrid.Gather(r, mask, Slot.Mover);
+            }
+            _found.AddRange(_pending);
+            return _found;
+        }
+
         /// Enabled, on an active object of a loaded scene, not destroyed.
         static bool Live(Collider2D c) => c._enabledNotified && !c._destroyed;
 
@@ -247,23 +402,13 @@ namespace UnityEngine
             }
             var hit = new RaycastHit2D();
             var best = float.MaxValue;
-            for (var i = 0; i < Colliders.Count; i++)
+            var found = box != null ? Candidates(layerMask, sweep) : Candidates(layerMask, default, origin, dir, Mathf.Max(max, 1e-4f), radius + 1e-3f);
+            foreach (var c in found)
             {
-                var c = Colliders[i];
                 if (!Eligible(c, layerMask)) continue;
-                var s = c.WorldShape();
-                float t;
-                Vector2 n, p;
-                if (box != null)
-                {
-                    if (!Shape.Touch(sweep, s.Bounds) || !BoxCast(box, s, dir, Mathf.Min(max, best), out t, out n, out p)) continue;
-                }
-                else
-                {
-                    if (!RayMeetsRect(origin, dir, Mathf.Min(max, best), s.Bounds, radius + 1e-4f) || !s.Cast(origin, dir, max, radius, out t, out n)) continue;
-                    p = origin + dir * t - (t > 0f ? n * radius : Vector2.zero);
-                }
-                if (t >= best) continue;
+                var s = ShapeOf(c);
+                if (!Hit(s, out var t, out var n, out var p) || t >= best) continue;
+                if (!ReferenceEquals(s, s = Checked(c, s)) && (!Hit(s, out t, out n, out p) || t >= best)) continue;
                 best = t;
                 hit = new RaycastHit2D
                 {
@@ -276,25 +421,35 @@ namespace UnityEngine
                 };
             }
             return hit;
+
+            bool Hit(Shape s, out float t, out Vector2 n, out Vector2 p)
+            {
+                p = default;
+                if (box != null) return Shape.Touch(sweep, s.Bounds) & BoxCast(box, s, dir, Mathf.Min(max, best), out t, out n, out p);
+                if (!RayMeetsRect(origin, dir, Mathf.Min(max, best), s.Bounds, radius + 1e-4f) | !s.Cast(origin, dir, max, radius, out t, out n)) return false;
+                p = origin + dir * t - (t > 0f ? n * radius : Vector2.zero);
+                return true;
+            }
         }
 
         /// The colliders containing point, or within radius of it.
         public static IEnumerable<Collider2D> Overlap(Vector2 point, float radius, int layerMask)
         {
-            for (var i = 0; i < Colliders.Count; i++)
-            {
-                var c = Colliders[i];
-                if (!Eligible(c, layerMask)) continue;
-                var s = c.WorldShape();
-                var b = s.Bounds;
-                if (point.x < b.xMin - radius || point.x > b.xMax + radius || point.y < b.yMin - radius || point.y > b.yMax + radius) continue;
-                if (s.Contains(point) || radius > 0f && s.Distance(point) <= radius) yield return c;
-            }
+            foreach (var c in Candidates(layerMask, Rect.MinMaxRect(point.x - radius, point.y - radius, point.x + radius, point.y + radius)).ToArray())
+                if (Eligible(c, layerMask) && Meets(ShapeOf(c)) && Meets(Checked(c, ShapeOf(c)))) yield return c;
+
+            bool Meets(Shape s) => Near(s.Bounds, point, radius) && (s.Contains(point) || radius > 0f && s.Distance(point) <= radius);
         }
 
-        static bool RayMeetsRect(Vector2 o, Vector2 d, float max, Rect r, float pad)
+        static bool Near(Rect b, Vector2 p, float r) => p.x >= b.xMin - r && p.x <= b.xMax + r && p.y >= b.yMin - r && p.y <= b.yMax + r;
+
+        static bool RayMeetsRect(Vector2 o, Vector2 d, float max, Rect r, float pad) => Clip(o, d, max, r, pad, out _, out _);
+
+        /// The part [t0, t1] of the ray within [0, max] that is inside r grown by pad.
+        static bool Clip(Vector2 o, Vector2 d, float max, Rect r, float pad, out float t0, out float t1)
         {
-            float t0 = 0f, t1 = max;
+            t0 = 0f;
+            t1 = max;
             for (var k = 0; k < 2; k++)
             {
                 float lo = (k == 0 ? r.xMin : r.yMin) - pad, hi = (k == 0 ? r.xMax : r.yMax) + pad, ok = o[k], dk = d[k];
@@ -359,7 +514,7 @@ namespace UnityEngine
         {
             var dt = Time.fixedDeltaTime;
             _stamp++;
-            Colliders.RemoveAll(c => c._destroyed || c.gameObject._destroyed);
+            Poll();
             Bodies.RemoveAll(b => b._destroyed || b.gameObject._destroyed);
             _live.Clear();
             foreach (var b in Bodies)
@@ -370,22 +525,27 @@ namespace UnityEngine
             }
             _live.Sort((x, y) => Depth(x.transform).CompareTo(Depth(y.transform)));
             FindPairs(dt);
+            // Velocities, on the contacts found at the end of the last step, warm started with their impulses.
             foreach (var pair in _pairs)
-                if (!pair.Trigger) { Detect(pair); Prepare(pair); }
+                if (!pair.Trigger && _touching.TryGetValue(Key(pair), out var was) && !was.Trigger) Prepare(pair, was.Contacts);
             for (var i = 0; i < VelocityIterations; i++)
-                foreach (var pair in _pairs)
-                    if (!pair.Trigger) Solve(pair);
+            {
+                var change = 0f;
+                foreach (var pair in _pairs) change = Mathf.Max(change, Solve(pair));
+                if (change < 1e-3f) break;
+            }
             Move(dt);
             for (var i = 0; i < PositionIterations; i++)
                 foreach (var pair in _pairs)
                 {
-                    if (pair.Trigger) continue;
+                    if (pair.Trigger || i > 0 && !Shifted(pair.RA) && !Shifted(pair.RB)) continue;
                     Detect(pair);
-                    if (i == 0) { pair.Touching = pair.Pts.Count > 0; pair.Contacts = pair.Pts.ToArray(); }
+                    if (i == 0) Renew(pair);
                     Correct(pair);
                 }
             foreach (var pair in _pairs)
-                if (pair.Trigger) pair.Touching = pair.A.WorldShape().Overlaps(pair.B.WorldShape());
+                if (pair.Trigger) pair.Touching = ShapeOf(pair.A).Overlaps(ShapeOf(pair.B));
+            RefileMovers();
             Dispatch();
         }
 
@@ -423,17 +583,18 @@ namespace UnityEngine
             }
         }
 
-        /// Candidate pairs by sweep and prune over the bounds (a dynamic collider's grown by its motion).
+        /// Candidate pairs: movers and pending colliders by sweep and prune over their bounds (a dynamic one's grown
+        /// by its motion), and those with a body against the statics of the grid.
         static void FindPairs(float dt)
         {
             _entries.Clear();
             _pairs.Clear();
-            foreach (var c in Colliders)
+            foreach (var c in _movers.Concat(_pending))
             {
                 if (!Live(c)) continue;
-                var body = c.attachedRigidbody;
-                if (!ReferenceEquals(body, null) && body._stamp != _stamp) continue;
                 var r = c.WorldShape().Bounds;
+                var body = c.Body;
+                if (!ReferenceEquals(body, null) && body._stamp != _stamp) continue;
                 var dynamic = !ReferenceEquals(body, null) && !body.isKinematic;
                 if (dynamic)
                 {
@@ -445,16 +606,27 @@ namespace UnityEngine
             _entries.Sort((x, y) => x.R.xMin.CompareTo(y.R.xMin));
             for (var i = 0; i < _entries.Count; i++)
                 for (var j = i + 1; j < _entries.Count && _entries[j].R.xMin <= _entries[i].R.xMax; j++)
-                {
-                    Entry a = _entries[i], b = _entries[j];
-                    if (ReferenceEquals(a.B, b.B) || a.R.yMin > b.R.yMax || b.R.yMin > a.R.yMax) continue;
-                    var trigger = a.C.isTrigger || b.C.isTrigger;
-                    if (!trigger && !a.Dynamic && !b.Dynamic) continue;
-                    if (LayersIgnored(a.C.gameObject.layer, b.C.gameObject.layer)) continue;
-                    if (!trigger && a.Dynamic && b.Dynamic && (Jointed(a.B, b.B) || Jointed(b.B, a.B))) continue;
-                    if (a.C.GetInstanceID() > b.C.GetInstanceID()) (a, b) = (b, a);
-                    _pairs.Add(new Pair { A = a.C, B = b.C, RA = a.B, RB = b.B, Trigger = trigger });
-                }
+                    if (_entries[i].R.yMin <= _entries[j].R.yMax && _entries[j].R.yMin <= _entries[i].R.yMax) AddPair(_entries[i], _entries[j]);
+            foreach (var e in _entries.ToArray())
+            {
+                if (ReferenceEquals(e.B, null)) continue;
+                _query++;
+                _found.Clear();
+                _staticGrid.Gather(e.R, ~0, Slot.Static);
+                foreach (var c in _found)
+                    if (Live(c) && Shape.Touch(e.R, c._filed.Bounds)) AddPair(e, new Entry { C = c });
+            }
+        }
+
+        static void AddPair(Entry a, Entry b)
+        {
+            if (ReferenceEquals(a.B, b.B)) return;
+            var trigger = a.C.isTrigger || b.C.isTrigger;
+            if (!trigger && !a.Dynamic && !b.Dynamic) return;
+            if (LayersIgnored(a.C.gameObject.layer, b.C.gameObject.layer)) return;
+            if (!trigger && a.Dynamic && b.Dynamic && (Jointed(a.B, b.B) || Jointed(b.B, a.B))) return;
+            if (a.C.GetInstanceID() > b.C.GetInstanceID()) (a, b) = (b, a);
+            _pairs.Add(new Pair { A = a.C, B = b.C, RA = a.B, RB = b.B, Trigger = trigger });
         }
 
         static bool Jointed(Rigidbody2D a, Rigidbody2D b) =>
@@ -463,17 +635,18 @@ namespace UnityEngine
         static void Detect(Pair pair)
         {
             pair.Pts.Clear();
-            Collide(pair.A.WorldShape(), pair.B.WorldShape(), pair.Pts);
+            Collide(ShapeOf(pair.A), ShapeOf(pair.B), pair.Pts);
         }
 
-        static void Prepare(Pair pair)
+        static void Prepare(Pair pair, Contact[] contacts)
         {
             PhysicsMaterial2D ma = pair.A.sharedMaterial, mb = pair.B.sharedMaterial;
             pair.Friction = Mathf.Sqrt((ma != null ? ma.friction : 0.4f) * (mb != null ? mb.friction : 0.4f));
             pair.Bounce = Mathf.Max(ma != null ? ma.bounciness : 0f, mb != null ? mb.bounciness : 0f);
-            for (var i = 0; i < pair.Pts.Count; i++)
+            pair.Contacts = contacts;
+            for (var i = 0; i < contacts.Length; i++)
             {
-                var c = pair.Pts[i];
+                ref var c = ref contacts[i];
                 c.RA = pair.RA != null ? c.P - pair.RA._com : Vector2.zero;
                 c.RB = pair.RB != null ? c.P - pair.RB._com : Vector2.zero;
                 var t = new Vector2(-c.N.y, c.N.x);
@@ -481,8 +654,19 @@ namespace UnityEngine
                 c.Kt = K(pair.RA, c.RA, t) + K(pair.RB, c.RB, t);
                 var vn = Vector2.Dot(RelVel(pair, c), c.N);
                 c.Target = vn < -BounceThreshold ? -pair.Bounce * vn : 0f;
-                pair.Pts[i] = c;
+                Impulse(pair.RA, c.RA, c.N * c.Jn + t * c.Jt);
+                Impulse(pair.RB, c.RB, c.N * -c.Jn - t * c.Jt);
             }
+        }
+
+        /// The contacts found after moving: they decide what touches, and keep the impulses of the ones solved (same count, same order).
+        static void Renew(Pair pair)
+        {
+            var fresh = pair.Pts.ToArray();
+            if (pair.Contacts != null && pair.Contacts.Length == fresh.Length)
+                for (var i = 0; i < fresh.Length; i++) (fresh[i].Jn, fresh[i].Jt) = (pair.Contacts[i].Jn, pair.Contacts[i].Jt);
+            pair.Contacts = fresh;
+            pair.Touching = fresh.Length > 0;
         }
 
         static float Cross(Vector2 a, Vector2 b) => a.x * b.y - a.y * b.x;
@@ -499,23 +683,24 @@ namespace UnityEngine
         }
 
         /// Sequential impulses: Coulomb friction along the tangent, then the normal impulse (never pulling).
-        static void Solve(Pair pair)
+        static float Solve(Pair pair)
         {
-            for (var i = 0; i < pair.Pts.Count; i++)
+            var change = 0f;
+            for (var i = 0; i < (pair.Contacts?.Length ?? 0); i++)
             {
-                var c = pair.Pts[i];
+                ref var c = ref pair.Contacts[i];
                 if (c.Kn <= 0f) continue;
                 var t = new Vector2(-c.N.y, c.N.x);
-                var old = c.Jt;
-                c.Jt = Mathf.Clamp(old - Vector2.Dot(RelVel(pair, c), t) / c.Kt, -pair.Friction * c.Jn, pair.Friction * c.Jn);
-                Impulse(pair.RA, c.RA, t * (c.Jt - old));
-                Impulse(pair.RB, c.RB, t * (old - c.Jt));
-                old = c.Jn;
-                c.Jn = Mathf.Max(0f, old + (c.Target - Vector2.Dot(RelVel(pair, c), c.N)) / c.Kn);
-                Impulse(pair.RA, c.RA, c.N * (c.Jn - old));
-                Impulse(pair.RB, c.RB, c.N * (old - c.Jn));
-                pair.Pts[i] = c;
+                float jt = c.Jt, jn = c.Jn;
+                c.Jt = Mathf.Clamp(jt - Vector2.Dot(RelVel(pair, c), t) / c.Kt, -pair.Friction * c.Jn, pair.Friction * c.Jn);
+                Impulse(pair.RA, c.RA, t * (c.Jt - jt));
+                Impulse(pair.RB, c.RB, t * (jt - c.Jt));
+                c.Jn = Mathf.Max(0f, jn + (c.Target - Vector2.Dot(RelVel(pair, c), c.N)) / c.Kn);
+                Impulse(pair.RA, c.RA, c.N * (c.Jn - jn));
+                Impulse(pair.RB, c.RB, c.N * (jn - c.Jn));
+                change = Mathf.Max(change, Mathf.Abs(c.Jn - jn) * c.Kn + Mathf.Abs(c.Jt - jt) * c.Kt);
             }
+            return change;
         }
 
         /// Pushes the bodies apart along the deepest contact, by inverse mass, leaving a small overlap.
@@ -532,8 +717,12 @@ namespace UnityEngine
 
         static void Shift(Rigidbody2D b, Vector2 d)
         {
-            if (!ReferenceEquals(b, null) && d.sqrMagnitude > 0f) b.transform.position += new Vector3(d.x, d.y, 0f);
+            if (ReferenceEquals(b, null) || d.sqrMagnitude == 0f) return;
+            b.transform.position += new Vector3(d.x, d.y, 0f);
+            b._shifted = _stamp;
         }
+
+        static bool Shifted(Rigidbody2D b) => !ReferenceEquals(b, null) && b._shifted == _stamp;
 
         #endregion
 
@@ -573,9 +762,13 @@ namespace UnityEngine
                 return;
             }
             var last = new Vector2(float.NaN, 0f);
+            var reach = r + Skin;
             for (var i = 0; i < s.SA.Length; i++)
             {
-                var q = Shape.ClosestOnSegment(s.SA[i], s.SB[i], c);
+                Vector2 a = s.SA[i], b = s.SB[i];
+                if (a.x < c.x - reach && b.x < c.x - reach || a.x > c.x + reach && b.x > c.x + reach ||
+                    a.y < c.y - reach && b.y < c.y - reach || a.y > c.y + reach && b.y > c.y + reach) continue;
+                var q = Shape.ClosestOnSegment(a, b, c);
                 var d = c - q;
                 var m = d.magnitude;
                 if (m >= r + Skin || (q - last).sqrMagnitude < 1e-10f) continue;
@@ -637,7 +830,7 @@ namespace UnityEngine
             foreach (var p in _pairs)
             {
                 if (!p.Touching) continue;
-                var key = (p.A.GetInstanceID(), p.B.GetInstanceID());
+                var key = Key(p);
                 _next[key] = p;
                 var stay = _touching.TryGetValue(key, out var was) && was.Trigger == p.Trigger;
                 events.Add((p, (p.Trigger ? "OnTrigger" : "OnCollision") + (stay ? "Stay2D" : "Enter2D")));
@@ -648,6 +841,8 @@ namespace UnityEngine
             foreach (var p in exits) Notify(p, p.Trigger ? "OnTriggerExit2D" : "OnCollisionExit2D", true);
             foreach (var (p, message) in events) Notify(p, message, false);
         }
+
+        static (int, int) Key(Pair p) => (p.A.GetInstanceID(), p.B.GetInstanceID());
 
         static void Notify(Pair p, string message, bool exit)
         {
@@ -669,7 +864,7 @@ namespace UnityEngine
         {
             if (!Live(c)) return;
             Engine.SendToObject(c.gameObject, message, arg);
-            var body = c.attachedRigidbody;
+            var body = c.Body;
             if (body != null && body.gameObject != c.gameObject) Engine.SendToObject(body.gameObject, message, arg);
         }
 

@@ -101,10 +101,10 @@ public class Polygon
 	/// <summary>
 	/// Winding number of the closed loop of points around p (0 outside)
 	/// </summary>
-	public static int Winding(IList<Vector2> points, Vector2 p)
+	public static int Winding(Vector2[] points, Vector2 p)
 	{
 		var winding = 0;
-		for (int i = 0, n = points.Count; i < n; i++)
+		for (int i = 0, n = points.Length; i < n; i++)
 		{
 			var a = points[i];
 			var b = points[(i + 1) % n];

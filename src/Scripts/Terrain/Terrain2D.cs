@@ -135,7 +135,7 @@ public class Terrain2D : Singleton<Terrain2D>
 
 			if (layer.Destructible)
 			{
-				var polygon = _collectionManager.PolygonCollection.GetCircle(position, radius, false);
+				var polygon = _collectionManager.PolygonCollection.GetCircle(position, holeRadius, false);
 				layer.GroundGrid.Clip(polygon, Polygon.Operation.Union);
 			}
 		}

@@ -44,8 +44,11 @@ public class Terrain2DPainter : Singleton<Terrain2DPainter>
 		if (groundGrid == null)
 			return color;
 
-		groundGrid.Iterate(new Rect(position, Vector2.zero), ground =>
+		groundGrid.Iterate(new Rect(position - 0.01f * Vector2.one, 0.02f * Vector2.one), ground =>
 		{
+			if (!ground.GroundRect.Contains(position))
+				return;
+
 			var material = ground.GroundDisplay.GroundMaterial;
 			color = material.color;
 			var texture = (Texture2D)material.GetTexture(PaintTexture);
