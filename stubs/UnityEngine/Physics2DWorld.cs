@@ -424,9 +424,9 @@ namespace UnityEngine
 
             bool Hit(Shape s, out float t, out Vector2 n, out Vector2 p)
             {
-                p = default;
-                if (box != null) return Shape.Touch(sweep, s.Bounds) & BoxCast(box, s, dir, Mathf.Min(max, best), out t, out n, out p);
-                if (!RayMeetsRect(origin, dir, Mathf.Min(max, best), s.Bounds, radius + 1e-4f) | !s.Cast(origin, dir, max, radius, out t, out n)) return false;
+                (t, n, p) = (0f, default, default);
+                if (box != null) return Shape.Touch(sweep, s.Bounds) && BoxCast(box, s, dir, Mathf.Min(max, best), out t, out n, out p);
+                if (!RayMeetsRect(origin, dir, Mathf.Min(max, best), s.Bounds, radius + 1e-4f) || !s.Cast(origin, dir, max, radius, out t, out n)) return false;
                 p = origin + dir * t - (t > 0f ? n * radius : Vector2.zero);
                 return true;
             }
@@ -436,7 +436,10 @@ namespace UnityEngine
         public static IEnumerable<Collider2D> Overlap(Vector2 point, float radius, int layerMask)
         {
             foreach (var c in Candidates(layerMask, Rect.MinMaxRect(point.x - radius, point.y - radius, point.x + radius, point.y + radius)).ToArray())
-                if (Eligible(c, layerMask) && Meets(ShapeOf(c)) && Meets(Checked(c, ShapeOf(c)))) yield return c;
+            {
+                var s = Eligible(c, layerMask) ? ShapeOf(c) : null;
+                if (s != null && Meets(s) && (ReferenceEquals(s, s = Checked(c, s)) || Meets(s))) yield return c;
+            }
 
             bool Meets(Shape s) => Near(s.Bounds, point, radius) && (s.Contains(point) || radius > 0f && s.Distance(point) <= radius);
         }
