@@ -73,10 +73,12 @@ namespace UnityEngine
             }
         }
 
+        /// Children come before their parent, so that a parent's Awake finds its children awake
+        /// (a pawn sets up its ragdoll limbs, a player view reads its camera).
         public static void RefreshActivation(GameObject go)
         {
             if (!Live(go)) return;
-            foreach (var g in Subtree(go).ToArray())
+            foreach (var g in PostOrder(go).ToArray())
                 foreach (var c in g._components.ToArray())
                     if (c is Behaviour b) Apply(b);
         }
@@ -84,6 +86,14 @@ namespace UnityEngine
         public static void RefreshBehaviour(Behaviour b) => Apply(b);
 
         public static void Activate(GameObject root) => RefreshActivation(root);
+
+        static IEnumerable<GameObject> PostOrder(GameObject go)
+        {
+            foreach (var child in go.transform._children.ToArray())
+                foreach (var g in PostOrder(child.gameObject))
+                    yield return g;
+            yield return go;
+        }
 
         static IEnumerable<GameObject> Subtree(GameObject go)
         {

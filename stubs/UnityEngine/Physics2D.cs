@@ -156,7 +156,8 @@ namespace UnityEngine
         public Vector2 offset;
         public PhysicsMaterial2D sharedMaterial;
         /// Where the world keeps it (Physics2DWorld.Slot), the last query that saw it, and the shape it was filed under.
-        internal int _slot, _query;
+        internal Physics2DWorld.Slot _slot;
+        internal int _query;
         internal bool _moved;
         internal Shape _filed;
         int _version, _keyVersion, _bodyGeneration = -1;

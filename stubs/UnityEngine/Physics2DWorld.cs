@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.dll): the geometry and the simulation behind Physics2D.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -55,7 +54,7 @@ namespace UnityEngine
         public static Vector2 EdgeNormal(Vector2 a, Vector2 b)
         {
             var e = b - a;
-            return e.sqrMagnitude > 1e-12f ? new Vector2(e.y, -e.x).normalized : Vector2.up;
+            return e.sqrMagnitude > 1e-10f ? new Vector2(e.y, -e.x).normalized : Vector2.up;
         }
 
         public bool Contains(Vector2 p)
@@ -241,8 +240,8 @@ namespace UnityEngine
 
         public static void Refile(Collider2D c)
         {
-            if (c._slot != (int)Slot.Static) return;
-            c._slot = (int)Slot.Pending;
+            if (c._slot != Slot.Static) return;
+            c._slot = Slot.Pending;
             _pending.Add(c);
         }
 
@@ -253,22 +252,22 @@ namespace UnityEngine
         {
             if (_polledFrame == Time.frameCount) return;
             _polledFrame = Time.frameCount;
-            var rebuild = _statics.RemoveAll(c => c._slot != (int)Slot.Static || Dead(c)) > 0;
+            var rebuild = _statics.RemoveAll(c => c._slot != Slot.Static || Dead(c)) > 0;
             for (var n = 0; n < Mathf.Min(64, _statics.Count); n++)
             {
                 var c = _statics[_checked = (_checked + 1) % _statics.Count];
                 if (ReferenceEquals(c.WorldShape(), c._filed) && ReferenceEquals(c.Body, null)) continue;
                 c._moved = rebuild = true;
-                c._slot = (int)Slot.Mover;
+                c._slot = Slot.Mover;
                 _movers.Add(c);
             }
-            if (rebuild) _statics.RemoveAll(c => c._slot != (int)Slot.Static);
+            if (rebuild) _statics.RemoveAll(c => c._slot != Slot.Static);
             foreach (var c in _pending)
             {
-                if (Dead(c) || c._slot != (int)Slot.Pending) continue;
-                if (!c.gameObject.scene.IsValid()) c._slot = (int)Slot.Dropped;
-                else if (c._moved || !ReferenceEquals(c.Body, null)) { c._slot = (int)Slot.Mover; _movers.Add(c); }
-                else { c._slot = (int)Slot.Static; c._filed = c.WorldShape(); _statics.Add(c); rebuild = true; }
+                if (Dead(c) || c._slot != Slot.Pending) continue;
+                if (!c.gameObject.scene.IsValid()) c._slot = Slot.Dropped;
+                else if (c._moved || !ReferenceEquals(c.Body, null)) { c._slot = Slot.Mover; _movers.Add(c); }
+                else { c._slot = Slot.Static; c._filed = c.WorldShape(); _statics.Add(c); rebuild = true; }
             }
             _pending.Clear();
             if (rebuild) _staticGrid.Build(_statics);
@@ -331,7 +330,7 @@ namespace UnityEngine
                             var c = cell[i];
                             if (c._query == _query) continue;
                             c._query = _query;
-                            if (c._slot == (int)slot && (mask & 1 << c.gameObject.layer) != 0) _found.Add(c);
+                            if (c._slot == slot && (mask & 1 << c.gameObject.layer) != 0) _found.Add(c);
                         }
                     }
             }
@@ -349,14 +348,14 @@ namespace UnityEngine
         }
 
         /// The shape as filed for a static, else checked now.
-        static Shape ShapeOf(Collider2D c) => c._slot == (int)Slot.Static ? c._filed : c.WorldShape();
+        static Shape ShapeOf(Collider2D c) => c._slot == Slot.Static ? c._filed : c.WorldShape();
 
         /// A static a query is about to use is checked: one that moved is used as it is now, and refiled as a mover.
         static Shape Checked(Collider2D c, Shape s)
         {
-            if (c._slot != (int)Slot.Static || ReferenceEquals(s = c.WorldShape(), c._filed)) return s;
+            if (c._slot != Slot.Static || ReferenceEquals(s = c.WorldShape(), c._filed)) return s;
             c._moved = true;
-            c._slot = (int)Slot.Pending;
+            c._slot = Slot.Pending;
             _pending.Add(c);
             return s;
         }
