@@ -12,5 +12,7 @@ public static class Scenes
         Host.RegisterScene("Main Menu", MenuScene.Create);
         var maps = MapList.GetMaps();
         Host.RegisterScene(maps[0], MapScene.Hills);
+        Host.RegisterScene("Procedural Generation", DebugScenes.ProcGen);
+        Host.RegisterScene("Vertex Tool", DebugScenes.VertexTool);
     }
 }

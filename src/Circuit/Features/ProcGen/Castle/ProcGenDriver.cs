@@ -81,6 +81,7 @@ public class ProcGenDriver : MonoBehaviour
 
     private void MakeCastle()
     {
+        _castleRng = new PcgRandom(_rngSeed, CastleRngStream);
         var castle = new Castle(_castleParams, _castleRng);
         var cp = castle.Parameters;
         var debug = new StringBuilder();
@@ -107,6 +108,9 @@ public class ProcGenDriver : MonoBehaviour
 
         debug.AppendLine("\nForeground:\n");
         DrawLayer(castle, debug, Castle.Layer.Foreground);
+
+        debug.AppendLine("\nItems:\n");
+        DrawLayer(castle, debug, Castle.Layer.Items);
         
         _debugView.text = debug.ToString();
     }

@@ -98,7 +98,7 @@ public class DeformedEllipseTerrain
         for (int i = 0; i < _deformSteps; ++i)
         {
             int target = _rng.Range32(0, _points.Count);
-            float distance = ((float)_rng.Random32() / (uint.MaxValue)) * _maxDistance + _minDistance;
+            float distance = ((float)_rng.Random32() / (uint.MaxValue)) * (_maxDistance - _minDistance) + _minDistance;
 
             foreach (var pointGroupOffset in PointGroupOffsets)
             {
