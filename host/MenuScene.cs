@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -44,12 +46,16 @@ public static class MenuScene
         canvas.LoadingView = View(root, "Loading View", MenuBackground.AniState.Closeup, null, "Loading...");
         canvas.ScoreboardView = View(root, "Scoreboard View", MenuBackground.AniState.Near, null, "Scoreboard", confirm);
 
+        var reset = Spec(ButtonBar.Position.Middle, MenuContextAction.ResetToDefaults);
         var settingsViews = new List<KeyValuePair<string, MenuView>>();
         foreach (var name in new[] { "Play", "Training", "Audio", "Video", "Keys", "Pads" })
         {
-            var view = View(root, name + " View", MenuBackground.AniState.Closeup, canvas.MainMenuView, name, back, confirm);
+            var bind = name == "Keys" || name == "Pads";
+            var view = View(root, name + " View", MenuBackground.AniState.Closeup, canvas.MainMenuView, name, bind ? new[] { back, reset, select } : new[] { back, confirm });
             settingsViews.Add(new KeyValuePair<string, MenuView>(name, view));
         }
+        CreateSettingsViews(settingsViews.ConvertAll(pair => pair.Value).ToArray());
+        Build.Object("Audio Manager", null, typeof(AudioManager)).GetComponent<AudioSource>().clip = Build.Sound("Music", 120).AudioClip;
 
         var items = new List<Selectable>();
         foreach (var pair in settingsViews)
@@ -65,6 +71,134 @@ public static class MenuScene
         var exitToMenu = Item(canvas.GameMenuView.transform, "Exit to Menu", canvas.ExitToMenu);
         Build.Column(resume, exitToMenu);
         canvas.GameMenuView.FirstSelected = resume.gameObject;
+    }
+
+    /// <summary>The game setup, training, audio, video, keys and pads views: their settings component and widgets.</summary>
+    private static void CreateSettingsViews(MenuView[] views)
+    {
+        var play = views[0].transform;
+        Fill(play, typeof(GameSettingsView), new object[] { "_modeSelect", Select(play, "Mode") }.Concat(GameWidgets(play)).ToArray());
+
+        var training = views[1].transform;
+        var trainingView = Fill(training, typeof(TrainingSettingsView), new object[]
+        {
+            "_botCountSlider", Slider(training, "Bots", MenuSliderSettings.ValueType.Integer, 1),
+            "_bunnySelect", Select(training, "Bunny"),
+        }.Concat(GameWidgets(training)).ToArray());
+        Build.Set(trainingView, "_aiPrefab", Build.Prefab(() => Build.Object("AI Player", null, typeof(RandomAIPlayer)).GetComponent<RandomAIPlayer>()));
+
+        var audio = views[2].transform;
+        Fill(audio, typeof(AudioSettingsView),
+            "_musicSlider", Slider(audio, "Music", MenuSliderSettings.ValueType.Percent, 0.05f),
+            "_effectsSlider", Slider(audio, "Effects", MenuSliderSettings.ValueType.Percent, 0.05f));
+
+        var video = views[3].transform;
+        Fill(video, typeof(VideoSettingsView),
+            "_hudSlider", Slider(video, "HUD Size", MenuSliderSettings.ValueType.Multiplier, 0.1f),
+            "_resolutionSelect", Select(video, "Resolution"),
+            "_qualitySelect", Select(video, "Quality"),
+            "_fullScreenSelect", Select(video, "Full Screen"),
+            "_vSyncSelect", Select(video, "VSync"),
+            "_bloodSelect", Select(video, "Blood"));
+
+        var keys = views[4].gameObject.AddComponent<BindKeysView>();
+        var keyboard1 = ButtonSet(keys, "_keyboard1", "Keyboard 1");
+        var keyboard2 = ButtonSet(keys, "_keyboard2", "Keyboard 2");
+        for (var i = 2; i < keyboard1.Length; i++)
+        {
+            Side(keyboard1[i], keyboard2[i], true);
+            Side(keyboard2[i], keyboard1[i], false);
+        }
+        ButtonSet(views[5].gameObject.AddComponent<BindPadsView>(), "_gamepad", "Gamepad");
+    }
+
+    /// <summary>The widgets of every game setup: map, respawn, spawn rates and limits.</summary>
+    private static object[] GameWidgets(Transform view)
+    {
+        return new object[]
+        {
+            "_mapSelect", Select(view, "Map"),
+            "_respawnTimeSlider", Slider(view, "Respawn Time", MenuSliderSettings.ValueType.RespawnTime, 0.5f),
+            "_weaponSlider", Slider(view, "Weapons", MenuSliderSettings.ValueType.Percent, 0.1f),
+            "_ammoPackSlider", Slider(view, "Ammo Packs", MenuSliderSettings.ValueType.Percent, 0.1f),
+            "_medkitSlider", Slider(view, "Medkits", MenuSliderSettings.ValueType.Percent, 0.1f),
+            "_dropLimitSlider", Slider(view, "Crate Limit", MenuSliderSettings.ValueType.Integer, 1),
+            "_timeLimitSlider", Slider(view, "Time Limit", MenuSliderSettings.ValueType.TimeLimit, 1),
+            "_scoreLimitSlider", Slider(view, "Score Limit", MenuSliderSettings.ValueType.Limit, 1),
+        };
+    }
+
+    /// <summary>Adds a settings view to a view and sets its widget fields (name, widget, ...), in a column from the first.</summary>
+    private static Component Fill(Transform view, System.Type type, params object[] fields)
+    {
+        var component = view.gameObject.AddComponent(type);
+        var items = new List<Selectable>();
+        for (var i = 0; i < fields.Length; i += 2)
+        {
+            Build.Set(component, (string)fields[i], fields[i + 1]);
+            items.Add((Selectable)fields[i + 1]);
+        }
+        Build.Column(items.ToArray());
+        view.GetComponent<MenuView>().FirstSelected = items[0].gameObject;
+        return component;
+    }
+
+    /// <summary>A bind view's group of widgets for one device: the sensitivity sliders and a button per action.</summary>
+    private static Selectable[] ButtonSet(BaseBindView view, string field, string title)
+    {
+        var set = new BaseBindView.ButtonSet();
+        var group = Build.UI(title, view.transform).transform;
+        Build.Text("Title", group, title);
+        var items = new List<Selectable>();
+        foreach (var member in typeof(BaseBindView.ButtonSet).GetFields())
+        {
+            var label = Regex.Replace(member.Name.Replace("Sensitivty", "Sensitivity"), "\\B[A-Z]", " $0");
+            var item = member.FieldType == typeof(MenuSlider) ? (Selectable)Slider(group, label, MenuSliderSettings.ValueType.Multiplier, 0.1f) : Build.UI<Button>(label + " Button", group);
+            if (item is Button)
+            {
+                Build.Text("Binding", item.transform, "");
+            }
+            member.SetValue(set, item);
+            items.Add(item);
+        }
+        Build.Set(view, field, set);
+        Build.Column(items.ToArray());
+        var menuView = view.GetComponent<MenuView>();
+        menuView.FirstSelected = menuView.FirstSelected ?? items[0].gameObject;
+        return items.ToArray();
+    }
+
+    private static void Side(Selectable item, Selectable neighbour, bool right)
+    {
+        var nav = item.navigation;
+        if (right) nav.selectOnRight = neighbour; else nav.selectOnLeft = neighbour;
+        item.navigation = nav;
+    }
+
+    /// <summary>A slider with its value label and arrows. Left lowers it: MenuSlider steps down toward its direction.</summary>
+    public static MenuSlider Slider(Transform parent, string label, MenuSliderSettings.ValueType type, float step)
+    {
+        var slider = Build.UI<MenuSlider>(label + " Slider", parent);
+        Build.Set(slider, "m_Direction", UnityEngine.UI.Slider.Direction.RightToLeft);
+        Build.Text("Label", slider.transform, label);
+        var settings = slider.GetComponent<MenuSliderSettings>();
+        settings.Label = Build.Text("Value", slider.transform, "").gameObject;
+        settings.LabelType = type;
+        settings.StepSize = step;
+        settings.LeftArrow = Build.UI("Left Arrow", slider.transform);
+        settings.RightArrow = Build.UI("Right Arrow", slider.transform);
+        return slider;
+    }
+
+    /// <summary>A select with its label, current value and arrows.</summary>
+    public static MenuSelect Select(Transform parent, string label)
+    {
+        var select = Build.UI<MenuSelect>(label + " Select", parent);
+        Build.Text("Label", select.transform, label);
+        select.CurrentLabel = Build.Text("Value", select.transform, "");
+        Build.Set(select, "_leftArrow", Build.UI("Left Arrow", select.transform));
+        Build.Set(select, "_rightArrow", Build.UI("Right Arrow", select.transform));
+        return select;
     }
 
     private static MenuBackground CreateBackground(Transform root)

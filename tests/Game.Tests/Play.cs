@@ -14,10 +14,18 @@ using Xunit;
 /// </summary>
 public static class Play
 {
+    private static string _data;
+
     public static void Start(string scene = "Intro", bool splash = true)
     {
-        var data = Path.Combine(Path.GetTempPath(), "bunnies-tests", Guid.NewGuid().ToString("N"));
-        Host.Reset(data);
+        _data = Path.Combine(Path.GetTempPath(), "bunnies-tests", Guid.NewGuid().ToString("N"));
+        Restart(scene, splash);
+    }
+
+    /// <summary>Starts the program again with the same user data.</summary>
+    public static void Restart(string scene = "Main Menu", bool splash = false)
+    {
+        Host.Reset(_data);
         typeof(MainCanvas).GetField("_splash", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, splash);
         Scenes.Register();
         Host.LoadScene(scene);

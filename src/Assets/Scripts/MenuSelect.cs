@@ -23,7 +23,7 @@ public class MenuSelect : Selectable, ICanvasElement
     {
       if (Options != null)
       {
-        _current = Mathf.Clamp(value, 0, Options.Count);
+        _current = Mathf.Clamp(value, 0, Options.Count - 1);
         UpdateValue();
       }
       else
