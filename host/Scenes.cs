@@ -8,6 +8,7 @@ public static class Scenes
 {
     public static void Register()
     {
+        Prefabs.CollisionMatrix();
         Host.RegisterScene("Intro", MenuScene.Create);
         Host.RegisterScene("Main Menu", MenuScene.Create);
         var maps = MapList.GetMaps();

@@ -72,9 +72,9 @@ namespace UnityEngine
         internal float _im, _ii;
         internal Vector2 _com;
         internal int _stamp, _shifted;
-        Vector2 _centerOfMass;
-        bool _centerOfMassSet;
-        float _inertia = -1f;
+        [SerializeField] Vector2 _centerOfMass;
+        [SerializeField] bool _centerOfMassSet;
+        [SerializeField] float _inertia = -1f;
 
         public float mass = 1f;
         public float drag;
@@ -277,7 +277,7 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        List<Vector2[]> _paths = new List<Vector2[]> { new Vector2[0] };
+        [SerializeField] List<Vector2[]> _paths = new List<Vector2[]> { new Vector2[0] };
 
         public Vector2[] points { get => GetPath(0); set => SetPath(0, value); }
         public int pathCount { get => _paths.Count; set { Reshaped(); while (_paths.Count < value) _paths.Add(new Vector2[0]); if (_paths.Count > value) _paths.RemoveRange(value, _paths.Count - value); } }
@@ -295,7 +295,7 @@ namespace UnityEngine
 
     public class EdgeCollider2D : Collider2D
     {
-        Vector2[] _points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
+        [SerializeField] Vector2[] _points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
 
         public Vector2[] points { get => (Vector2[])_points.Clone(); set { _points = (Vector2[])value.Clone(); Reshaped(); } }
         public int pointCount => _points.Length;

@@ -135,7 +135,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        Material[] _materials = new Material[0];
+        [SerializeField] Material[] _materials = new Material[0];
 
         public bool enabled = true;
         public string sortingLayerName = "Default";
@@ -197,7 +197,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] _positions = new Vector3[0];
+        [SerializeField] Vector3[] _positions = new Vector3[0];
         public bool useWorldSpace = true;
         public Color startColor = Color.white, endColor = Color.white;
         public float startWidth = 1f, endWidth = 1f;

@@ -119,7 +119,9 @@ namespace UnityEngine
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+        /// Follows SystemInfo.operatingSystem.
+        public static RuntimePlatform platform => SystemInfo.operatingSystem.StartsWith("Windows") ? RuntimePlatform.WindowsPlayer
+            : SystemInfo.operatingSystem.StartsWith("Mac") ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static int loadedLevel => Engine.ActiveScene.buildIndex;
         public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
 
@@ -294,8 +296,8 @@ namespace UnityEngine
 {
     public static class SystemInfo
     {
-        /// Set by the host to play another platform (the gamepad mappings depend on it).
-        public static string operatingSystem = "Linux";
+        /// Set by the host to play another platform (Application.platform, the pads and their mappings depend on it).
+        public static string operatingSystem = "Windows 10  (10.0.0) 64bit";
     }
 }
 

@@ -8,6 +8,7 @@ namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
+    /// A screen-space canvas covers its camera's viewport (or the screen), at the scaler's scale.
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode;
@@ -15,15 +16,23 @@ namespace UnityEngine
         public float planeDistance = 100f;
         public int sortingOrder;
         public float scaleFactor = 1f;
+
+        void Update()
+        {
+            if (renderMode == RenderMode.WorldSpace || !(transform is RectTransform rect)) return;
+            var size = worldCamera != null ? worldCamera.pixelRect.size : new Vector2(Screen.width, Screen.height);
+            var scaler = GetComponent<UI.CanvasScaler>();
+            rect.sizeDelta = size / Mathf.Max(0.01f, scaler != null ? scaler.scaleFactor : scaleFactor);
+        }
     }
 
     public static class RectTransformUtility
     {
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            localPoint = cam != null
-                ? (Vector2)rect.InverseTransformPoint(cam.ScreenToWorldPoint(screenPoint))
-                : screenPoint - (Vector2)rect.position;
+            var scaler = rect.GetComponent<UI.CanvasScaler>();
+            localPoint = (screenPoint - (cam != null ? cam.pixelRect.center : (Vector2)rect.position)) /
+                (scaler != null ? Mathf.Max(0.01f, scaler.scaleFactor) : 1f);
             return true;
         }
     }
@@ -62,7 +71,8 @@ namespace UnityEngine.UI
         [SerializeField] protected Material m_Material;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual Material material { get => m_Material; set => m_Material = value; }
+        static readonly Material DefaultMaterial = new Material((Shader)null) { name = "Default UI Material" };
+        public virtual Material material { get => m_Material != null ? m_Material : DefaultMaterial; set => m_Material = value; }
         public RectTransform rectTransform => (RectTransform)transform;
     }
 

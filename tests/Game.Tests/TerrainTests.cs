@@ -8,7 +8,6 @@ public class TerrainTests
     {
         Play.Start("Hills");
         Host.Step();
-        Play.Find<StageManager>().Initialize();
         return Play.Find<Terrain2D>();
     }
 

@@ -53,7 +53,7 @@ public abstract class Actor : QueueObject
     protected virtual void Awake()
     {
         PhysicManager = Singleton<PhysicManager>.Find();
-        AudioEmitter = GetComponent<AudioEmitter>();
+        AudioEmitter = GetComponentInChildren<AudioEmitter>();
     }
 
     protected virtual void OnEnable()
