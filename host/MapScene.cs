@@ -46,6 +46,7 @@ public static class MapScene
         Build.Object("Terrain Painter", null, typeof(Terrain2DPainter));
 
         var stage = Build.Object("Stage", null, typeof(BoxCollider2D), typeof(StageManager));
+        stage.layer = PhysicManager.IgnoreRaycastLayer;
         stage.transform.position = new Vector3(shape.width / 2f, shape.height / 2f);
         var bounds = stage.GetComponent<BoxCollider2D>();
         bounds.isTrigger = true;

@@ -46,6 +46,7 @@ namespace UnityEngine
             BuildingPrefab = false;
             Time.Reset();
             Input.Reset();
+            Random.InitState(1);
         }
 
         public static void Register(GameObject go) => _objects.Add(go);
