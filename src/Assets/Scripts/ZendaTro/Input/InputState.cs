@@ -42,7 +42,11 @@ public class InputState : MonoBehaviour
             var id = new DeviceId(i);
             if (!Devices.ContainsKey(id))
             {
-                AttachXInputPad(id);
+                // XInput is Windows only; elsewhere the joystick mappings read the pads.
+                if (Application.platform == RuntimePlatform.WindowsPlayer)
+                    AttachXInputPad(id);
+                else
+                    AttachJoystick(id);
             }
         }
     }
