@@ -297,15 +297,13 @@ public static class Prefabs
         Build.Set(bunny, "InventoryDropPosition", new Vector2(0.8f, 1));
         Build.Set(bunny, "Splash", SplashingActor.SplashType.Blood);
         Build.Set(bunny, "RunSpeed", runSpeed);
+        Build.Set(bunny, "CenterOfMass", new Vector2(0, 0.6f));
 
         var overlap = Part("Overlap Colliders", root);
         overlap.layer = Layer("Actor Overlap");
-        var feet = Part("Feet", overlap.transform, 0, 0.3f, typeof(CircleCollider2D));
+        var feet = Part("Feet", overlap.transform, 0, 0.4f, typeof(CircleCollider2D));
         feet.layer = overlap.layer;
-        feet.GetComponent<CircleCollider2D>().radius = 0.3f;
-        var chest = Part("Body", overlap.transform, 0, 0.85f, typeof(CircleCollider2D));
-        chest.layer = overlap.layer;
-        chest.GetComponent<CircleCollider2D>().radius = 0.35f;
+        feet.GetComponent<CircleCollider2D>().radius = 0.4f;
         Build.Set(bunny, "OverlapColliders", overlap.transform);
         Build.Set(bunny, "GroundCollider", feet.GetComponent<CircleCollider2D>());
 
@@ -336,7 +334,7 @@ public static class Prefabs
 
         var limbs = Part("Ragdoll Limbs", root).transform;
         var main = Limb("Body Limb", limbs, torso, 0.35f, null);
-        Limb("Head Limb", limbs, head, 0.25f, main);
+        Build.Set(Limb("Head Limb", limbs, head, 0.25f, main), "DamageAbsorption", 2f);
         Build.Set(bunny, "RagdollLimbs", limbs);
         return bunny;
     }
