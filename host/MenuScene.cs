@@ -55,6 +55,10 @@ public static class MenuScene
             settingsViews.Add(new KeyValuePair<string, MenuView>(name, view));
         }
         CreateSettingsViews(settingsViews.ConvertAll(pair => pair.Value).ToArray());
+        canvas.PlayersView.PreviousView = settingsViews[0].Value;
+        canvas.PlayersView.InitialBar = new[] { back, Spec(ButtonBar.Position.Right, MenuContextAction.Join) };
+        CreateLobby(canvas.PlayersView, settingsViews[0].Value.GetComponent<GameSettingsView>());
+        CreateScoreboard(canvas.ScoreboardView);
         Build.Object("Audio Manager", null, typeof(AudioManager)).GetComponent<AudioSource>().clip = Build.Sound("Music", 120).AudioClip;
 
         var items = new List<Selectable>();
@@ -199,6 +203,39 @@ public static class MenuScene
         Build.Set(select, "_leftArrow", Build.UI("Left Arrow", select.transform));
         Build.Set(select, "_rightArrow", Build.UI("Right Arrow", select.transform));
         return select;
+    }
+
+    /// <summary>The players view: a grid, and the inactive slot that each device's slot is copied from.</summary>
+    private static void CreateLobby(MenuView view, GameSettingsView settings)
+    {
+        var grid = Build.UI<GridLayoutGroup>("Slots", view.transform);
+        var slot = Build.Inactive(Build.UI("Slot", view.transform, typeof(MenuPlayerSlot))).GetComponent<MenuPlayerSlot>();
+        foreach (var label in new[] { "_bunnyTypeLabel", "_readyLabel", "_deviceLabel" })
+            Build.Set(slot, label, Build.Text(label.Substring(1), slot.transform, ""));
+        foreach (var icon in new[] { "_joinReadyIcon", "_previousIcon", "_nextIcon" })
+            Build.Set(slot, icon, Icon(icon.Substring(1), slot.transform));
+        var lobby = view.gameObject.AddComponent<MenuPlayerLobby>();
+        Build.Set(lobby, "_slotTemplate", slot);
+        Build.Set(lobby, "_slotGrid", grid);
+        Build.Set(lobby, "_settingsView", settings);
+    }
+
+    /// <summary>The scoreboard's list, and the row prefab it fills it with.</summary>
+    private static void CreateScoreboard(MenuView view)
+    {
+        var row = Host.Prefab(() =>
+        {
+            var go = Build.UI("Row", null, typeof(MenuScoreboardRow));
+            var fields = go.GetComponent<MenuScoreboardRow>();
+            fields.Name = Build.Text("Name", go.transform, "");
+            fields.Score = Build.Text("Score", go.transform, "");
+            fields.Deaths = Build.Text("Deaths", go.transform, "");
+            fields.Victory = Build.UI<Image>("Victory", go.transform);
+            return go;
+        });
+        var scoreboard = view.gameObject.AddComponent<MenuScoreboard>();
+        Build.Set(scoreboard, "_list", Build.UI("List", view.transform));
+        Build.Set(scoreboard, "_rowPrefab", row);
     }
 
     private static MenuBackground CreateBackground(Transform root)

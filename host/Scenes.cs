@@ -6,14 +6,24 @@ using UnityEngine;
 /// </summary>
 public static class Scenes
 {
+    /// <summary>The mode a map started directly plays, as GameInfo's _debugGameMode; null keeps the scene's.</summary>
+    public static string DebugGameMode;
+
     public static void Register()
     {
         Prefabs.CollisionMatrix();
         Host.RegisterScene("Intro", MenuScene.Create);
         Host.RegisterScene("Main Menu", MenuScene.Create);
         var maps = MapList.GetMaps();
-        Host.RegisterScene(maps[0], MapScene.Hills);
+        Host.RegisterScene(maps[0], () => Map(MapScene.Hills));
         Host.RegisterScene("Procedural Generation", DebugScenes.ProcGen);
         Host.RegisterScene("Vertex Tool", DebugScenes.VertexTool);
+    }
+
+    private static void Map(System.Action build)
+    {
+        build();
+        if (DebugGameMode != null)
+            Build.Set(Object.FindObjectOfType<GameInfo>(), "_debugGameMode", DebugGameMode);
     }
 }

@@ -125,7 +125,7 @@ public abstract class GameMode : MonoBehaviour
         {
             OnPlayerSuicide(victim, hitActorEffect, damage);
         }
-        else
+        else if (hitActorEffect.Player != null)
         {
             OnPlayerKill(hitActorEffect.Player, victim, hitActorEffect, damage);
         }
