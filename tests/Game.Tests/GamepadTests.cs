@@ -126,4 +126,35 @@ public class GamepadTests : IDisposable
         Assert.Equal(mapping, pad.Mapping?.GetType());
         Assert.Equal(new[] { true, mapping != null }, new[] { pad.IsAttached, pad.IsUsable });
     }
+
+    [Fact]
+    public void APadJoinsTheLobbyChoosesABunnyGetsReadyAndPlays()
+    {
+        Play.Start("Main Menu", splash: false);
+        Run("pad 1", "wait 60", "key Return", "wait 60", "key Return", "wait 60",
+            "key pad 1 Buttons.A", "axis pad 1 ThumbSticks.Left.X 0.9", "wait 2", "axis pad 1 ThumbSticks.Left.X 0", "key pad 1 Buttons.A",
+            "key Space", "key Space", "wait 200");
+        var player = UnityEngine.Object.FindObjectsOfType<PlayerInfo>().Single(p => p.PawnController.Source == InputSource.Pad);
+        var pawn = player.PawnController.Pawn;
+        Assert.Equal(1, player.BunnyType);
+
+        var x = pawn.Position.x;
+        Run("axis pad 1 ThumbSticks.Left.X 1", "wait 60", "axis pad 1 ThumbSticks.Left.X 0", "axis pad 1 ThumbSticks.Right.Y 1", "wait 30");
+        Assert.True(pawn.Position.x > x + 1);
+        Assert.True(pawn.AimDirection.y > 0.5f);
+        Run("key pad 1 Buttons.RightShoulder", "wait 40");
+        Assert.Equal(WeaponId.Extinguisher, pawn.Inventory.CurrentWeapon.Id);
+        var fired = pawn.Inventory.CurrentWeapon.LastFireTime;
+        Run("axis pad 1 Triggers.Right 1", "wait 10", "axis pad 1 Triggers.Right 0", "wait 1");
+        Assert.True(pawn.Inventory.CurrentWeapon.LastFireTime > fired);
+    }
+
+    [Fact]
+    public void AJoystickNoMappingSupportsShowsAsUnsupportedInTheLobby()
+    {
+        SystemInfo.operatingSystem = "Mac OS X 10.11";
+        Play.Start("Main Menu", splash: false);
+        Run("joystick 1 Some Pad", "wait 60", "key Return", "wait 60", "key Return", "wait 60");
+        Assert.Contains("Gamepad 1 (unsupported)", Play.Texts(Play.Find<MainCanvas>().PlayersView));
+    }
 }
