@@ -288,6 +288,8 @@ public static class Prefabs
     {
         var bunny = Actor<Bunny>(name, "Default", mass);
         var root = bunny.transform;
+        bunny.gameObject.AddComponent<BunnyTester>();
+        bunny.gameObject.AddComponent<PhysicActorTester>();
         Emitter(root);
         bunny.ItemAudioEmitter = Emitter(root, "Items");
         Build.Set(bunny.GetComponent<BunnyVoice>(), "VoiceAudioEmitter", Emitter(root, "Voice"));

@@ -147,3 +147,26 @@ public class DebugSceneTests
         }
     }
 }
+
+public class TesterTests
+{
+    [Fact]
+    public void BunnyTesterGivesItsBunnyEveryWeaponOrTheListedOnesAndPhysicActorTesterRunsOnIt()
+    {
+        Play.Start("Hills");
+        Host.Step();
+        foreach (var tester in Resources.FindObjectsOfTypeAll<BunnyTester>())
+        {
+            if (tester.name.StartsWith("Psycho"))
+                tester.FullMetalJacket = true;
+            else
+                tester.CustomWeaponIDs = new[] { WeaponId.Glock };
+        }
+        Play.Wait(2.5f);
+
+        var pawns = Object.FindObjectsOfType<PlayerInfo>().OrderBy(p => p.PlayerNumber).Select(p => p.PawnController.Pawn).ToArray();
+        Assert.Equal(Play.Find<CollectionManager>().ActorCollection.Count<Weapon>(), pawns[0].Inventory.Weapons.Count);
+        Assert.Equal(new[] { WeaponId.Extinguisher, WeaponId.Pickaxe, WeaponId.Glock }, pawns[1].Inventory.Weapons.Select(w => w.Id));
+        Assert.Same(pawns[0], Build.Get(pawns[0].GetComponent<PhysicActorTester>(), "_actor"));
+    }
+}
