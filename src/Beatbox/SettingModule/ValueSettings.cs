@@ -4,30 +4,27 @@ using UnityEngine;
 
 namespace Beatbox.SettingModule
 {
-    public class FloatSetting : BaseSetting
+    /// <summary>
+    /// A setting holding one value, kept in range, stored in PlayerPrefs by a persistent registry.
+    /// </summary>
+    public abstract class ValueSetting<T> : BaseSetting
     {
-        private float _value;
+        private T _value;
 
-        public FloatSetting(string name, float value, float min, float max) : base(name)
+        protected ValueSetting(string name, T value) : base(name)
         {
-            Min = min;
-            Max = max;
-            _value = Mathf.Clamp(value, min, max);
+            _value = value;
         }
 
-        public float Min { get; private set; }
-
-        public float Max { get; private set; }
-
-        public float Get()
+        public T Get()
         {
             return _value;
         }
 
-        public void Set(float value)
+        public void Set(T value)
         {
-            value = Mathf.Clamp(value, Min, Max);
-            if (value == _value)
+            value = Clamp(value);
+            if (EqualityComparer<T>.Default.Equals(value, _value))
             {
                 return;
             }
@@ -39,7 +36,7 @@ namespace Beatbox.SettingModule
         {
             if (Persistent && PlayerPrefs.HasKey(Name))
             {
-                _value = Mathf.Clamp(PlayerPrefs.GetFloat(Name), Min, Max);
+                _value = Clamp(Read());
             }
         }
 
@@ -47,7 +44,7 @@ namespace Beatbox.SettingModule
         {
             if (Persistent)
             {
-                PlayerPrefs.SetFloat(Name, _value);
+                Write(_value);
             }
         }
 
@@ -58,19 +55,53 @@ namespace Beatbox.SettingModule
 
         public override void RawSet(object value)
         {
-            Set(Convert.ToSingle(value));
+            Set((T) Convert.ChangeType(value, typeof(T)));
         }
+
+        protected virtual T Clamp(T value)
+        {
+            return value;
+        }
+
+        protected abstract T Read();
+
+        protected abstract void Write(T value);
     }
 
-    public class IntSetting : BaseSetting
+    public class FloatSetting : ValueSetting<float>
     {
-        private int _value;
-
-        public IntSetting(string name, int value, int min, int max) : base(name)
+        public FloatSetting(string name, float value, float min, float max) : base(name, Mathf.Clamp(value, min, max))
         {
             Min = min;
             Max = max;
-            _value = Mathf.Clamp(value, min, max);
+        }
+
+        public float Min { get; private set; }
+
+        public float Max { get; private set; }
+
+        protected override float Clamp(float value)
+        {
+            return Mathf.Clamp(value, Min, Max);
+        }
+
+        protected override float Read()
+        {
+            return PlayerPrefs.GetFloat(Name);
+        }
+
+        protected override void Write(float value)
+        {
+            PlayerPrefs.SetFloat(Name, value);
+        }
+    }
+
+    public class IntSetting : ValueSetting<int>
+    {
+        public IntSetting(string name, int value, int min, int max) : base(name, Mathf.Clamp(value, min, max))
+        {
+            Min = min;
+            Max = max;
         }
 
         public int Min { get; private set; }
@@ -80,58 +111,28 @@ namespace Beatbox.SettingModule
         /// <summary>The labels of the values, for a select.</summary>
         public IList<string> Choices { get; set; }
 
-        public int Get()
+        protected override int Clamp(int value)
         {
-            return _value;
+            return Mathf.Clamp(value, Min, Max);
         }
 
-        public void Set(int value)
+        protected override int Read()
         {
-            value = Mathf.Clamp(value, Min, Max);
-            if (value == _value)
-            {
-                return;
-            }
-            _value = value;
-            Notify();
+            return PlayerPrefs.GetInt(Name);
         }
 
-        public override void Load()
+        protected override void Write(int value)
         {
-            if (Persistent && PlayerPrefs.HasKey(Name))
-            {
-                _value = Mathf.Clamp(PlayerPrefs.GetInt(Name), Min, Max);
-            }
-        }
-
-        public override void Save()
-        {
-            if (Persistent)
-            {
-                PlayerPrefs.SetInt(Name, _value);
-            }
-        }
-
-        public override object RawGet()
-        {
-            return _value;
-        }
-
-        public override void RawSet(object value)
-        {
-            Set(Convert.ToInt32(value));
+            PlayerPrefs.SetInt(Name, value);
         }
     }
 
-    public class BoolSetting : BaseSetting
+    public class BoolSetting : ValueSetting<bool>
     {
         private static readonly string[] OffOn = { "Off", "On" };
 
-        private bool _value;
-
-        public BoolSetting(string name, bool value) : base(name)
+        public BoolSetting(string name, bool value) : base(name, value)
         {
-            _value = value;
         }
 
         public IList<string> Choices
@@ -139,45 +140,14 @@ namespace Beatbox.SettingModule
             get { return OffOn; }
         }
 
-        public bool Get()
+        protected override bool Read()
         {
-            return _value;
+            return PlayerPrefs.GetInt(Name) != 0;
         }
 
-        public void Set(bool value)
+        protected override void Write(bool value)
         {
-            if (value == _value)
-            {
-                return;
-            }
-            _value = value;
-            Notify();
-        }
-
-        public override void Load()
-        {
-            if (Persistent && PlayerPrefs.HasKey(Name))
-            {
-                _value = PlayerPrefs.GetInt(Name) != 0;
-            }
-        }
-
-        public override void Save()
-        {
-            if (Persistent)
-            {
-                PlayerPrefs.SetInt(Name, _value ? 1 : 0);
-            }
-        }
-
-        public override object RawGet()
-        {
-            return _value;
-        }
-
-        public override void RawSet(object value)
-        {
-            Set(Convert.ToBoolean(value));
+            PlayerPrefs.SetInt(Name, value ? 1 : 0);
         }
     }
 }
