@@ -172,7 +172,6 @@ namespace UnityEngine
             if (routine != null && owner is MonoBehaviour mb) StartCoroutine(mb, routine);
         }
 
-        public static bool HasMessage(Component c, string name) => Call(c.GetType(), name) != null;
 
         public static void Send(Behaviour b, string name)
         {

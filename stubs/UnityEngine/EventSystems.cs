@@ -22,7 +22,6 @@ namespace UnityEngine.EventSystems
         public void Use() => used = true;
         public void Reset() => used = false;
         public BaseInputModule currentInputModule => _eventSystem ? _eventSystem.currentInputModule : null;
-        public GameObject selectedObject => _eventSystem ? _eventSystem.currentSelectedGameObject : null;
     }
 
     public class AxisEventData : BaseEventData

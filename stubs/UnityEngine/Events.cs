@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<Delegate> Listeners = new List<Delegate>();
         public void RemoveAllListeners() => Listeners.Clear();
-        public int GetPersistentEventCount() => 0;
     }
 
     [Serializable]

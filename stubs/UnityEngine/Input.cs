@@ -89,8 +89,6 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) => _downNames.Contains(name);
         public static bool GetKeyUp(string name) => _upNames.Contains(name);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static bool anyKey => _held.Count > 0 || _heldNames.Count > 0;
         public static bool anyKeyDown => _down.Count > 0 || _downNames.Count > 0;
 
@@ -105,7 +103,6 @@ namespace UnityEngine
             return _axes.TryGetValue(name, out var v) ? v : 0f;
         }
 
-        public static float GetAxis(string name) => GetAxisRaw(name);
 
         public static string[] GetJoystickNames() => (string[])joystickNames.Clone();
 

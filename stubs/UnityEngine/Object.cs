@@ -31,7 +31,6 @@ namespace UnityEngine
         public UnityException(string message) : base(message) { }
     }
 
-    public enum HideFlags { None = 0 }
 
     public class Object
     {
@@ -81,12 +80,6 @@ namespace UnityEngine
             if (!obj) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!obj) return;
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -310,7 +303,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
         public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
 
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

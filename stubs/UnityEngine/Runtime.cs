@@ -23,11 +23,9 @@ namespace UnityEngine
         internal static double timeAsDouble => _inFixedStep ? _fixedTime : _time;
         public static float fixedTime => (float)_fixedTime;
         public static float deltaTime => _inFixedStep ? fixedDeltaTime : _deltaTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float unscaledTime => (float)_unscaledTime;
         public static float unscaledDeltaTime => _unscaledDeltaTime;
         public static float realtimeSinceStartup => (float)_unscaledTime;
-        public static float timeSinceLevelLoad => (float)(_time - _levelLoadTime);
 
         internal static void Reset()
         {
@@ -93,7 +91,6 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public enum RuntimePlatform { WindowsPlayer = 2, LinuxPlayer = 13, OSXPlayer = 1 }
@@ -122,7 +119,6 @@ namespace UnityEngine
         /// Follows SystemInfo.operatingSystem.
         public static RuntimePlatform platform => SystemInfo.operatingSystem.StartsWith("Windows") ? RuntimePlatform.WindowsPlayer
             : SystemInfo.operatingSystem.StartsWith("Mac") ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static int loadedLevel => Engine.ActiveScene.buildIndex;
         public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
 
         /// Set by the host: what Quit does.
@@ -164,8 +160,6 @@ namespace UnityEngine
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => p.Key + "\t" + p.Value));
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
         public static void SetFloat(string key, float value) => Set(key, value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Set(key, (value ?? "").Replace("\n", "\\n"));
@@ -206,7 +200,6 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
         };
 
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
         public static void SetResolution(int w, int h, bool full)
         {
@@ -244,7 +237,6 @@ namespace UnityEngine.SceneManagement
         internal static readonly Scene DontDestroyOnLoadScene = new Scene(-1, "DontDestroyOnLoad", -1);
 
         public bool IsValid() => handle != 0;
-        public bool isLoaded => handle != 0;
     }
 
     public static class SceneManager
@@ -257,7 +249,6 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string name) => LoadScene(SceneRegistry.IndexOf(name));
 
-        public static Scene GetActiveScene() => Engine.ActiveScene;
     }
 
     internal static class SceneRegistry

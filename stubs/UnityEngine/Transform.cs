@@ -69,15 +69,12 @@ namespace UnityEngine
         public int childCount => _children.Count;
         public Transform GetChild(int i) => _children[i];
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
         public void SetSiblingIndex(int i)
         {
             if (_parent == null) return;
             _parent._children.Remove(this);
             _parent._children.Insert(Mathf.Clamp(i, 0, _parent._children.Count), this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public Transform Find(string n)
         {
@@ -103,7 +100,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
         public Vector3 localScale { get => _localScale; set => _localScale = value; }
-        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -138,10 +134,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 
         public void Translate(Vector3 t) => position += rotation * t;
         public void Translate(Vector3 t, Space space) => position += space == Space.Self ? rotation * t : t;
@@ -152,7 +145,6 @@ namespace UnityEngine
             if (space == Space.Self) Rotate(euler);
             else rotation = Quaternion.Euler(euler) * rotation;
         }
-        public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
 
         #endregion
     }
@@ -160,10 +152,7 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 anchoredPosition
@@ -203,15 +192,5 @@ namespace UnityEngine
             sizeDelta = s;
         }
 
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            var axis = edge == Edge.Left || edge == Edge.Right ? 0 : 1;
-            var s = sizeDelta;
-            s[axis] = size;
-            sizeDelta = s;
-            var p = anchoredPosition;
-            p[axis] = edge == Edge.Left || edge == Edge.Bottom ? inset + size * pivot[axis] : -inset - size * (1 - pivot[axis]);
-            anchoredPosition = p;
-        }
     }
 }

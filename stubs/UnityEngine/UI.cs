@@ -13,7 +13,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode;
         public Camera worldCamera;
-        public float planeDistance = 100f;
         public int sortingOrder;
         public float scaleFactor = 1f;
 
@@ -95,8 +94,6 @@ namespace UnityEngine.UI
 
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
     }
 
     public class RawImage : MaskableGraphic
@@ -121,7 +118,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] Navigation m_Navigation;
         [SerializeField] bool m_Interactable = true;
-        public Graphic targetGraphic;
 
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
@@ -247,19 +243,15 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
-        public bool ignoreLayout;
+        public float preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1;
     }
 
     public class GridLayoutGroup : UIBehaviour
     {
-        public Vector2 cellSize = new Vector2(100, 100);
-        public Vector2 spacing;
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public Vector2 referenceResolution = new Vector2(800, 600);
         public float scaleFactor = 1f;
     }
 
