@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -25,14 +26,25 @@ public static class MapScene
                 shape.SetPixel(x, y, new Color(1, 1, 1, y < height || ledge ? 1 : 0));
             }
         }
-        Create(shape, new Color(0.45f, 0.3f, 0.15f), new[] { 20, 45, 100, 125, 145 });
+        Create(shape, new Color(0.45f, 0.3f, 0.15f), new[] { 20, 45, 100, 125, 145 }, new[]
+        {
+            Parallax("Sky", BackgroundLayer.DistributionType.Planar, 1, 20, Vector2.zero),
+            Parallax("Mountains", BackgroundLayer.DistributionType.LinearX, 0.7f, 30, Vector2.zero, 2),
+            Parallax("Far Hills", BackgroundLayer.DistributionType.LinearX, 0.4f, 20, Vector2.zero, 3),
+        });
     }
 
-    public static void Create(Texture2D shape, Color ground, int[] spawnColumns)
+    /// <summary>
+    /// A map over the shape's opaque pixels (one a unit), with spawners on top of the given columns, the background's
+    /// layers, and what <paramref name="extras"/> adds once the managers are there.
+    /// </summary>
+    public static void Create(Texture2D shape, Color ground, int[] spawnColumns, BackgroundLayer[] background, Action extras = null)
     {
         Build.Object("Input", null, typeof(InputBroker), typeof(InputScaler));
         Build.Object("EventSystem", null, typeof(EventSystem), typeof(UIInputModule));
-        Build.Object("Audio Manager", null, typeof(AudioManager));
+        var audio = Build.Object("Audio Manager", null, typeof(AudioManager));
+        audio.GetComponent<AudioSource>().clip = Build.Sound("Music", 120).AudioClip;
+        audio.GetComponent<AudioManager>().UnderwaterAudio = new AudioMixerGroup { name = "Underwater" };
         Build.Object("Physic Manager", null, typeof(PhysicManager));
         Build.Object("Destruction Manager", null, typeof(DestructionManager));
         Build.Object("Splash Manager", null, typeof(SplashManager));
@@ -75,6 +87,9 @@ public static class MapScene
         var crates = Build.Object("Crate Spawner", null, typeof(CrateSpawner)).GetComponent<CrateSpawner>();
         for (var i = 0; i < weapons.Count; i++)
             crates.WeaponProbabilities.Add(i == WeaponId.Pickaxe || i == WeaponId.Extinguisher ? 0 : 1);
+        Build.Object("Background", null, typeof(SceneBackground)).GetComponent<SceneBackground>().Layers = background;
+        if (extras != null)
+            extras();
 
         PlayerView();
         Build.Object("Game", null, typeof(SplitScreen), typeof(GameInfo));
@@ -88,7 +103,18 @@ public static class MapScene
         Build.Set(layer, "GroundMaterial", new Material(Shader.Find("Sprites/Default")) { name = "Ground " + order, color = color });
     }
 
-    private static SoundSet Sounds(string name)
+    /// <summary>A parallax layer of blank tiles, at a distance from 0 (with the world) to 1 (with the camera).</summary>
+    public static BackgroundLayer Parallax(string name, BackgroundLayer.DistributionType distribution, float distance, float tileSize, Vector2 origin, int tiles = 1)
+    {
+        return new BackgroundLayer
+        {
+            Distribution = distribution, Distance = distance, TileSize = tileSize, Origin = origin,
+            Material = new Material(Shader.Find("Unlit/Transparent")) { name = name },
+            Tiles = Enumerable.Range(1, tiles).Select(i => (Texture)new Texture2D(64, 64) { name = name + " " + i }).ToArray(),
+        };
+    }
+
+    public static SoundSet Sounds(string name)
     {
         var set = new SoundSet();
         Build.Set(set, "Sounds", new[] { Build.Sound(name) });
@@ -113,6 +139,10 @@ public static class MapScene
         Build.Set(crosshair.GetComponent<Crosshair>(), "AimPoint", Prefabs.Part("Aim Point", crosshair.transform, 0, 0, typeof(SpriteRenderer)).transform);
         Build.Set(view, "Crosshair", crosshair.GetComponent<Crosshair>());
         view.Shop = Build.Inactive(Build.UI("Shop", canvas.transform));
+
+        var background = Build.Object("Background Display", view.transform, typeof(BackgroundDisplay)).GetComponent<BackgroundDisplay>();
+        Build.Set(background, "TileContainer", Build.Object("Tiles", background.transform).transform);
+        Build.Set(background, "SplitCamera", view.SplitCamera);
     }
 
     /// <summary>One widget for each of the HUD's fields, inside the group whose name it starts with.</summary>

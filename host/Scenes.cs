@@ -12,10 +12,13 @@ public static class Scenes
     public static void Register()
     {
         Prefabs.CollisionMatrix();
+        Maps.CollisionMatrix();
         Host.RegisterScene("Intro", MenuScene.Create);
         Host.RegisterScene("Main Menu", MenuScene.Create);
         var maps = MapList.GetMaps();
         Host.RegisterScene(maps[0], () => Map(MapScene.Hills));
+        Host.RegisterScene(maps[1], () => Map(Maps.Lagoon));
+        Host.RegisterScene(maps[2], () => Map(Maps.Planet));
         Host.RegisterScene("Procedural Generation", DebugScenes.ProcGen);
         Host.RegisterScene("Vertex Tool", DebugScenes.VertexTool);
     }

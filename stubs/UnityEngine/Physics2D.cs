@@ -16,7 +16,7 @@ namespace UnityEngine
         static readonly string[] Names =
         {
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Special Raycast", "",
-            "Actor Overlap", "Actor Raycast", "Terrain Overlap", "Terrain Raycast", "Ragdoll", "Projectile", "Interactive",
+            "Actor Overlap", "Actor Raycast", "Terrain Overlap", "Terrain Raycast", "Ragdoll", "Projectile", "Interactive", "Water Volume",
         };
 
         public static int NameToLayer(string name) => Array.IndexOf(Names, name) is var i && i >= 0 && name != "" ? i : -1;
@@ -305,7 +305,7 @@ namespace UnityEngine
             Shape.Chain(_points.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray());
     }
 
-    /// Joints are data only.
+    /// Joints are data only, but for a slider to the world (Physics2DWorld.Slide).
     public class Joint2D : Behaviour
     {
         public Rigidbody2D connectedBody;
@@ -323,6 +323,16 @@ namespace UnityEngine
     {
         public bool useLimits;
         public bool useMotor;
+    }
+
+    public struct JointTranslationLimits2D { public float min, max; }
+
+    public class SliderJoint2D : AnchoredJoint2D
+    {
+        /// The line's angle in the world, in degrees.
+        public float angle;
+        public bool useLimits;
+        public JointTranslationLimits2D limits;
     }
 
     public static class Physics2D

@@ -545,10 +545,26 @@ namespace UnityEngine
                     if (i == 0) Renew(pair);
                     Correct(pair);
                 }
+            foreach (var b in _live) Slide(b);
             foreach (var pair in _pairs)
                 if (pair.Trigger) pair.Touching = ShapeOf(pair.A).Overlaps(ShapeOf(pair.B));
             RefileMovers();
             Dispatch();
+        }
+
+        /// A dynamic body with a slider to the world stays on its line through connectedAnchor, within the limits, moving only along it.
+        static void Slide(Rigidbody2D b)
+        {
+            var j = b.GetComponent<SliderJoint2D>();
+            if (j == null || !j.enabled || j.connectedBody != null || b.isKinematic) return;
+            var axis = (Vector2)(Quaternion.Euler(0f, 0f, j.angle) * Vector3.right);
+            var anchor = (Vector2)b.transform.TransformPoint(j.anchor);
+            var along = Vector2.Dot(anchor - j.connectedAnchor, axis);
+            var t = j.useLimits ? Mathf.Clamp(along, j.limits.min, j.limits.max) : along;
+            var shift = j.connectedAnchor + axis * t - anchor;
+            b.transform.position += new Vector3(shift.x, shift.y, 0f);
+            var speed = Vector2.Dot(b.velocity, axis);
+            b.velocity = axis * (j.useLimits && (t <= j.limits.min && speed < 0f || t >= j.limits.max && speed > 0f) ? 0f : speed);
         }
 
         static int Depth(Transform t) => t._parent == null ? 0 : 1 + Depth(t._parent);

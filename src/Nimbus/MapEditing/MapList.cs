@@ -5,7 +5,7 @@ namespace Nimbus.MapEditing
     /// </summary>
     public static class MapList
     {
-        private static readonly string[] Maps = { "Hills" };
+        private static readonly string[] Maps = { "Hills", "Lagoon", "Planet" };
 
         public static string[] GetMaps()
         {
