@@ -56,6 +56,7 @@ public static class MapScene
         Layer(terrain, shape, 0, ground);
         Layer(terrain, shape, 1, ground * 0.6f);
         Build.Object("Terrain Painter", null, typeof(Terrain2DPainter));
+        Build.Object("Terrain Debugger", null, typeof(Terrain2DDebugger));
 
         var stage = Build.Object("Stage", null, typeof(BoxCollider2D), typeof(StageManager));
         stage.layer = PhysicManager.IgnoreRaycastLayer;

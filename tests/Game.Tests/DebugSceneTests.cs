@@ -170,3 +170,25 @@ public class TesterTests
         Assert.Same(pawns[0], Build.Get(pawns[0].GetComponent<PhysicActorTester>(), "_actor"));
     }
 }
+
+public class TerrainDebuggerTests
+{
+    [Fact]
+    public void TheTerrainDebuggerRecordsAClippingCallAndReportsAFailure()
+    {
+        Play.Start("Hills");
+        Host.Step();
+        var debugger = Play.Find<Terrain2DDebugger>();
+        var hole = Play.Find<CollectionManager>().PolygonCollection.GetCircle(new Vector2(42.5f, 12.5f), 1.5f, true);
+        Play.Find<Terrain2D>().Layers[0].GroundGrid.Clip(hole, Polygon.Operation.Intersection);
+        Assert.Same(hole, Build.Get(debugger, "_clip"));
+        Assert.NotNull(Build.Get(debugger, "_result"));
+
+        var logged = new System.Collections.Generic.List<string>();
+        System.Action<LogType, string> log = (type, message) => logged.Add(message);
+        Debug.Logged += log;
+        Terrain2DDebugger.FailureDetected = true;
+        Debug.Logged -= log;
+        Assert.Contains(logged, m => m.StartsWith("Result info - count: "));
+    }
+}
