@@ -25,6 +25,7 @@ public static class Prefabs
                 Physics2D.IgnoreLayerCollision(a, b, Array.IndexOf(solid, LayerMask.LayerToName(a)) < 0 || Array.IndexOf(solid, LayerMask.LayerToName(b)) < 0);
         Physics2D.IgnoreLayerCollision(Layer("Ragdoll"), Layer("Actor Overlap"));
         Physics2D.IgnoreLayerCollision(Layer("Projectile"), Layer("Ragdoll"));
+        Physics2D.IgnoreLayerCollision(Layer("Projectile"), Layer("Actor Overlap"));
         Physics2D.IgnoreLayerCollision(Layer("Projectile"), Layer("Projectile"));
     }
 
@@ -123,7 +124,12 @@ public static class Prefabs
         Build.Set(projectile, "TimeFuse", timeFuse);
         Build.Set(projectile, "ContactFuse", contactFuse);
         if (projectile is Missle)
+        {
             Build.Set(projectile, "TrailRenderer", trail);
+            Build.Set(projectile, "RocketEnergy", 800f);
+            Build.Set(projectile, "AirSteeringForce", 1f);
+            Build.Set(projectile, "AirLiftingForce", 10f);
+        }
         return projectile;
     }
 
@@ -134,27 +140,27 @@ public static class Prefabs
         {
             Melee("Pickaxe", MeleeWeapon.Edge.Sharp, 0.25f, 0.6f, 1f),
             Melee("Katana", MeleeWeapon.Edge.Sharp, 0.35f, 0.4f, 0.3f),
-            Gun<Pistol>("Glock", 0.2f, 0.3f, 12, 48, 20),
-            Gun<Pistol>("Colt911", 0.25f, 0.35f, 8, 40, 20),
-            Gun<Pistol>("Magnum", 0.45f, 0.6f, 6, 24, 25),
-            Gun<SubmachineGun>("Uzi", 0.1f, 0.08f, 30, 120, 15, auto: true),
-            Gun<SubmachineGun>("Mp5", 0.12f, 0.09f, 30, 120, 18, auto: true),
+            Gun<Pistol>("Glock", 0.2f, 0.3f, 12, 48, 20, 0.9f, 0.8f),
+            Gun<Pistol>("Colt911", 0.25f, 0.35f, 8, 40, 20, 0.9f, 0.8f),
+            Gun<Pistol>("Magnum", 0.45f, 0.6f, 6, 24, 25, 0.95f, 0.6f),
+            Gun<SubmachineGun>("Uzi", 0.1f, 0.08f, 30, 120, 15, 0.8f, 0.9f, auto: true),
+            Gun<SubmachineGun>("Mp5", 0.12f, 0.09f, 30, 120, 18, 0.85f, 0.9f, auto: true),
             Shotgun("SawedOff", 1.2f, 0.8f, 2, 20, 6),
             Shotgun("PumpAction", 1.0f, 0.9f, 6, 30, 8),
-            Gun<AssaultRifle>("M4", 0.18f, 0.1f, 30, 150, 30, auto: true),
-            Gun<AssaultRifle>("Ak47", 0.22f, 0.12f, 30, 150, 30, auto: true),
-            Gun<MachineGun>("M60", 0.2f, 0.08f, 100, 200, 30, auto: true),
-            Gun<MachineGun>("Bren", 0.25f, 0.12f, 30, 150, 30, auto: true),
-            Gun<SniperRifle>("R700", 0.8f, 1.2f, 5, 20, 60, zoom: 10),
-            Gun<SniperRifle>("Barrett", 1.2f, 1.5f, 10, 20, 80, zoom: 12),
-            Launcher<Bazooka>("Bazooka", 1.5f, 1.5f, projectiles[0], null),
-            Special<GravityGun>("GravityGun", 1f),
+            Gun<AssaultRifle>("M4", 0.18f, 0.1f, 30, 150, 30, 0.9f, 0.9f, auto: true),
+            Gun<AssaultRifle>("Ak47", 0.22f, 0.12f, 30, 150, 30, 0.85f, 0.85f, auto: true),
+            Gun<MachineGun>("M60", 0.2f, 0.08f, 100, 200, 30, 0.75f, 0.9f, auto: true),
+            Gun<MachineGun>("Bren", 0.25f, 0.12f, 30, 150, 30, 0.8f, 0.85f, auto: true),
+            Gun<SniperRifle>("R700", 0.8f, 1.2f, 5, 20, 60, 1, 0.5f, zoom: 10),
+            Gun<SniperRifle>("Barrett", 1.2f, 1.5f, 10, 20, 80, 1, 0.4f, zoom: 12),
+            Launcher<Bazooka>("Bazooka", 1.5f, 1.5f, 300, projectiles[0], null),
+            Special<GravityGun>("GravityGun", 300, 500, 1),
             Melee("Longsword", MeleeWeapon.Edge.Sharp, 0.45f, 0.7f, 0.4f),
             Melee("Knife", MeleeWeapon.Edge.Sharp, 0.2f, 0.25f, 0.1f),
             Melee("BaseballBat", MeleeWeapon.Edge.Blunt, 0.3f, 0.5f, 0.2f),
             Melee("Hammer", MeleeWeapon.Edge.Blunt, 0.4f, 0.7f, 0.6f),
-            Launcher<GrenadeLauncher>("GrenadeLauncher", 1f, 0.8f, projectiles[1], projectiles[2]),
-            Special<Extinguisher>("Extinguisher", 1f),
+            Launcher<GrenadeLauncher>("GrenadeLauncher", 1f, 0.8f, 400, projectiles[1], projectiles[2]),
+            Special<Extinguisher>("Extinguisher", 40, 40, 0),
         });
     }
 
@@ -205,38 +211,47 @@ public static class Prefabs
         return weapon;
     }
 
-    private static Weapon Gun<T>(string name, float power, float cooldown, int clip, int ammo, float range, bool auto = false, float zoom = 0) where T : RaytracingWeapon
+    private static Weapon Gun<T>(string name, float power, float cooldown, int clip, int ammo, float range, float accuracy, float stability,
+        bool auto = false, float zoom = global::Weapon.DefaultZoom) where T : RaytracingWeapon
     {
         var weapon = Shooting<T>(name, power, cooldown, clip, ammo, range);
         Build.Set(weapon, "FireMode", auto ? global::Weapon.Mode.Auto : global::Weapon.Mode.Single);
         Build.Set(weapon, "Penetration", power);
+        Build.Set(weapon, "Accuracy", accuracy);
+        Build.Set(weapon, "Stability", stability);
         weapon.Zoom = zoom;
         return weapon;
     }
 
     private static Weapon Shotgun(string name, float power, float cooldown, int clip, int ammo, int shots)
     {
-        var weapon = Gun<Shotgun>(name, power, cooldown, clip, ammo, 12);
+        var weapon = Gun<Shotgun>(name, power, cooldown, clip, ammo, 12, 0.5f, 0.7f);
         Build.Set(weapon, "ShotsPerFire", shots);
-        Build.Set(weapon, "Accuracy", 0.5f);
         Build.Set(weapon, "ProgressiveReload", true);
         return weapon;
     }
 
-    private static Weapon Launcher<T>(string name, float power, float cooldown, Projectile projectile, Projectile alt) where T : LaunchingWeapon
+    private static Weapon Launcher<T>(string name, float power, float cooldown, float energy, Projectile projectile, Projectile alt) where T : LaunchingWeapon
     {
-        var weapon = Shooting<T>(name, power, cooldown, 1, 6, 0);
+        var weapon = Shooting<T>(name, power, cooldown, 1, 6, 30);
+        weapon.LaunchEnergy = energy;
         Build.Set(weapon, "ProjectilePrefab", projectile);
         if (weapon is Bazooka)
             Build.Set(weapon, "Laser", Part("Laser", weapon.transform, 0, 0, typeof(LineRenderer)).GetComponent<LineRenderer>());
         if (alt != null)
+        {
             Build.Set(weapon, "ProjectileAltPrefab", alt);
+            Build.Set(weapon, "ProjectileIcon", new Sprite { name = projectile.name });
+            Build.Set(weapon, "ProjectileAltIcon", new Sprite { name = alt.name });
+        }
         return weapon;
     }
 
-    private static Weapon Special<T>(string name, float power) where T : SpecialWeapon
+    private static Weapon Special<T>(string name, float power, float powerAlt, float chargeTime) where T : SpecialWeapon
     {
         var weapon = Weapon<T>(name, power, 0.1f);
+        weapon.PowerAlt = powerAlt;
+        Build.Set(weapon, "ChargeTime", chargeTime);
         if (weapon is GravityGun)
             Build.Set(weapon, "LightningArc", Build.Inactive(Part("Lightning Arc", weapon.transform, 0.5f, 0, typeof(LineRenderer), typeof(LightningArc))).GetComponent<LightningArc>());
         if (weapon is Extinguisher)
@@ -263,7 +278,7 @@ public static class Prefabs
         var crate = Actor<T>(name, "Interactive", 1);
         crate.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
         Emitter(crate.transform);
-        Sprite("Sprite", crate.transform);
+        crate.Interpolated = Sprite("Sprite", crate.transform).transform;
         Build.Set(crate, "TakeSound", Build.Sound(name + " Take"));
         return crate;
     }
@@ -299,6 +314,7 @@ public static class Prefabs
         Build.Set(bunny, "InventoryDropPosition", new Vector2(0.8f, 1));
         Build.Set(bunny, "Splash", SplashingActor.SplashType.Blood);
         Build.Set(bunny, "RunSpeed", runSpeed);
+        Build.Set(bunny, "FlyAcceleration", 10f);
         Build.Set(bunny, "CenterOfMass", new Vector2(0, 0.6f));
 
         var overlap = Part("Overlap Colliders", root);

@@ -197,7 +197,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        [SerializeField] Vector3[] _positions = new Vector3[0];
+        [SerializeField] Vector3[] _positions = new Vector3[2]; // two, as a new one has in Unity
         public bool useWorldSpace = true;
         public Color startColor = Color.white, endColor = Color.white;
         public float startWidth = 1f, endWidth = 1f;

@@ -34,6 +34,7 @@ public class ObjectQueue<T> : IObjectQueue where T : QueueObject
             obj = NewObject();
         }
 
+        obj.gameObject.layer = _prefab.gameObject.layer;
         obj.OnRecycle();
         obj.gameObject.SetActive(activated);
         return obj;

@@ -14,7 +14,7 @@ public class LightningArc : FX
 
     public Color Color
     {
-        set { _line.SetColors(value, value); }
+        set { GetComponent<LineRenderer>().SetColors(value, value); }
     }
 
     public Vector2 Target { get; set; }
