@@ -174,4 +174,46 @@ public class MatchTests
         if (type == typeof(GetTheCarrotMode))
             Assert.All(UnityEngine.Object.FindObjectsOfType<PlayerView>(), v => Assert.True(v.Shop.activeSelf && !v.HudVisible));
     }
+
+    [Fact]
+    public void GunGameMovesAPlayerUpTheLadderEveryTwoKillsAndTheLastLevelWins()
+    {
+        StartMatch(settings => settings.GameMode.Set(1));
+        var mode = Play.Find<GameInfo>().CurrentMode;
+        Assert.IsType<GunGameMode>(mode);
+        Assert.Equal(new[] { WeaponId.Bazooka, WeaponId.Extinguisher }, Players[0].PawnController.Pawn.Inventory.Weapons.Select(w => w.Id));
+        Kill(1, 0);
+        Play.Wait(3);
+        Kill(1, 0);
+        Assert.Equal(new[] { WeaponId.GrenadeLauncher, WeaponId.Extinguisher }, Players[0].PawnController.Pawn.Inventory.Weapons.Select(w => w.Id));
+
+        var levels = (System.Collections.Generic.Dictionary<BasePlayerInfo, int>)Build.Get(mode, "_playerLevel");
+        levels[Players[0]] = 16;
+        Play.Wait(3);
+        Kill(1, 0);
+        Play.Wait(1);
+        Assert.Same(Canvas.ScoreboardView, Play.View);
+        Assert.Equal(new[] { true, false }, Players.Select(p => p.Winner));
+    }
+
+    [Fact]
+    public void TrainingSpawnsTheChosenBotsWithRandomWeaponsWhoAttackAndTheChosenBunnyForTheHuman()
+    {
+        Play.Start("Main Menu", splash: false);
+        Play.Wait(1);
+        Play.Key(KeyCode.DownArrow);
+        Play.Key(KeyCode.Return);
+        Play.Wait(1);
+        var settings = Canvas.GetComponentInChildren<TrainingSettingsView>().Settings;
+        settings.BotCount.Set(2);
+        settings.BunnyType.Set(3);
+        Play.Key(KeyCode.Return);
+        Play.Wait(8);
+
+        Assert.IsType<TrainingMode>(Play.Find<GameInfo>().CurrentMode);
+        Assert.Equal("Bunita", Players.Single().PawnController.Pawn.PublicName);
+        var bots = UnityEngine.Object.FindObjectsOfType<AIPlayerInfo>();
+        Assert.Equal(2, bots.Length);
+        Assert.All(bots, bot => Assert.Contains(bot.PawnController.Pawn.Inventory.Weapons, w => w.LastFireTime > 0));
+    }
 }
