@@ -42,7 +42,6 @@ namespace UnityEngine
         readonly List<AnimationState> _states = new List<AnimationState>();
 
         public AnimationClip clip;
-        public bool playAutomatically = true;
         public WrapMode wrapMode;
 
         /// The clips the prefab holds.
@@ -61,15 +60,7 @@ namespace UnityEngine
 
         public AnimationState this[string name] => States.FirstOrDefault(s => s.name == name);
         public IEnumerator GetEnumerator() => States.ToArray().GetEnumerator();
-        public int GetClipCount() => States.Count;
         public bool isPlaying => States.Any(s => s.enabled);
-        public bool IsPlaying(string name) => this[name]?.enabled ?? false;
-
-        public void AddClip(AnimationClip c, string name)
-        {
-            States.RemoveAll(s => s.name == name);
-            States.Add(new AnimationState(c, name));
-        }
 
         public bool Play() => clip != null && Play(clip.name);
         public bool Play(string name)
@@ -93,8 +84,6 @@ namespace UnityEngine
         public void CrossFade(string name, float fadeLength) => Play(name);
         public void Stop() { foreach (var s in States) { s.enabled = false; s.time = 0f; } }
         public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-        public void Rewind() { foreach (var s in States) s.time = 0f; }
-        public void Sample() { }
 
         void Update()
         {
@@ -168,8 +157,6 @@ namespace UnityEngine
         public int GetInteger(string n) => _parameters.TryGetValue(n, out var v) ? (int)v : 0;
         public void SetFloat(string n, float v) => _parameters[n] = v;
         public float GetFloat(string n) => _parameters.TryGetValue(n, out var v) ? v : 0f;
-        public void SetBool(string n, bool v) => _parameters[n] = v ? 1 : 0;
-        public bool GetBool(string n) => _parameters.TryGetValue(n, out var v) && v != 0;
         public void Play(string state) { _state = state; _transition = null; _stateTime = 0f; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>

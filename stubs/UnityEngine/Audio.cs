@@ -26,13 +26,9 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
         public bool ignoreListenerPause;
         public bool ignoreListenerVolume;
-        public float spatialBlend;
         public float spread;
-        public float panStereo;
         public int priority = 128;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         float _startedAt = -1f;

@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public static class LayerMask
     {
@@ -139,15 +138,6 @@ namespace UnityEngine
             else _torque += torque;
         }
 
-        public void MovePosition(Vector2 p) => position = p;
-        public void MoveRotation(float angle) => rotation = angle;
-        public bool IsSleeping() => false;
-        public void WakeUp() { }
-        public Vector2 GetPointVelocity(Vector2 worldPoint)
-        {
-            var r = worldPoint - worldCenterOfMass;
-            return velocity + new Vector2(-r.y, r.x) * angularVelocity * Mathf.Deg2Rad;
-        }
     }
 
     public abstract class Collider2D : Behaviour
@@ -242,7 +232,6 @@ namespace UnityEngine
         }
 
         public bool OverlapPoint(Vector2 point) => WorldShape().Contains(point);
-        public bool IsTouching(Collider2D other) => Physics2DWorld.Touching(this, other);
     }
 
     public class CircleCollider2D : Collider2D
@@ -299,7 +288,6 @@ namespace UnityEngine
 
         public Vector2[] points { get => (Vector2[])_points.Clone(); set { _points = (Vector2[])value.Clone(); Reshaped(); } }
         public int pointCount => _points.Length;
-        public int edgeCount => Mathf.Max(0, _points.Length - 1);
 
         internal override Shape BuildShape() =>
             Shape.Chain(_points.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray());
@@ -316,13 +304,11 @@ namespace UnityEngine
     {
         public Vector2 anchor;
         public Vector2 connectedAnchor;
-        public bool autoConfigureConnectedAnchor;
     }
 
     public class HingeJoint2D : AnchoredJoint2D
     {
         public bool useLimits;
-        public bool useMotor;
     }
 
     public struct JointTranslationLimits2D { public float min, max; }
@@ -341,11 +327,9 @@ namespace UnityEngine
         public static bool queriesStartInColliders = true;
         public static bool queriesHitTriggers = true;
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
 
         /// The layer collision matrix of the project's physics settings.
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true) => Physics2DWorld.IgnoreLayers(a, b, ignore);
-        public static bool GetIgnoreLayerCollision(int a, int b) => Physics2DWorld.LayersIgnored(a, b);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
             Physics2DWorld.Cast(origin, direction, distance, layerMask, 0f, null);

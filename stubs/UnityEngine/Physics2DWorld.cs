@@ -504,7 +504,6 @@ namespace UnityEngine
             return 0.5f * body.mass * r * r;
         }
 
-        public static bool Touching(Collider2D a, Collider2D b) => a.WorldShape().Overlaps(b.WorldShape());
 
         #endregion
 

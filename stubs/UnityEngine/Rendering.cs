@@ -8,11 +8,9 @@ namespace UnityEngine
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
-        public FilterMode filterMode;
         public TextureWrapMode wrapMode;
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
@@ -42,9 +40,7 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c;
         }
-        public Color GetPixelBilinear(float u, float v) => GetPixel(Mathf.FloorToInt(u * width), Mathf.FloorToInt(v * height));
         public Color[] GetPixels() => (Color[])_pixels.Clone();
-        public void SetPixels(Color[] colors) => _pixels = (Color[])colors.Clone();
         public void Apply() { }
         public void Resize(int w, int h)
         {
@@ -97,7 +93,6 @@ namespace UnityEngine
         public void SetFloat(string n, float f) => _properties[n] = f;
         public Texture GetTexture(string n) => Get<Texture>(n, null);
         public void SetTexture(string n, Texture t) => _properties[n] = t;
-        public bool HasProperty(string n) => _properties.ContainsKey(n);
     }
 
     public class Mesh : Object
@@ -141,7 +136,6 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         public int sortingLayerID;
         public int sortingOrder;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
@@ -166,7 +160,6 @@ namespace UnityEngine
         }
         bool _instanced;
 
-        public Material[] sharedMaterials { get => _materials; set => _materials = value; }
         public Material[] materials { get => _materials; set => _materials = value; }
 
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
@@ -176,7 +169,7 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
     }
 
     public class MeshRenderer : Renderer { }
@@ -223,7 +216,6 @@ namespace UnityEngine
     {
         public float time = 5f;
         public float startWidth = 1f, endWidth = 1f;
-        public bool autodestruct;
         public void Clear() { }
     }
 
@@ -232,10 +224,10 @@ namespace UnityEngine
     {
         public bool emit;
         public bool enabled = true;
-        public float minSize = 0.1f, maxSize = 0.1f;
-        public float minEnergy = 1f, maxEnergy = 1f;
+        public float maxSize = 0.1f;
+        public float maxEnergy = 1f;
         public float minEmission = 10f, maxEmission = 10f;
-        public Vector3 worldVelocity, localVelocity, rndVelocity;
+        public Vector3 worldVelocity, localVelocity;
         public bool useWorldSpace = true;
         public int particleCount { get; private set; }
         public void Emit() => particleCount++;
@@ -245,19 +237,14 @@ namespace UnityEngine
 
     public class ParticleRenderer : Renderer { }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// An orthographic camera on the 1280x720 screen.
     public class Camera : Behaviour
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+        
         public float depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = Color.black;
-        public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
         /// The viewport, in normalized screen coordinates.
         public Rect rect = new Rect(0, 0, 1, 1);
 
@@ -313,8 +300,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
     public struct Matrix4x4 { }

@@ -279,7 +279,6 @@ namespace UnityEngine.SceneManagement
             return i;
         }
 
-        public static string NameOf(int index) => _scenes[index].Name;
     }
 }
 

@@ -69,13 +69,6 @@ namespace UnityEngine
         public int childCount => _children.Count;
         public Transform GetChild(int i) => _children[i];
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
-        public void SetSiblingIndex(int i)
-        {
-            if (_parent == null) return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Mathf.Clamp(i, 0, _parent._children.Count), this);
-        }
-
         public Transform Find(string n)
         {
             var parts = n.Split('/');
