@@ -67,13 +67,7 @@ public static class MapScene
 
         var collections = Build.Object("Collection Manager", null, typeof(CollectionManager), typeof(ActorCollection),
             typeof(PolygonCollection), typeof(FXCollection), typeof(MusicCollection));
-        var actors = collections.GetComponent<ActorCollection>();
-        var projectiles = Prefabs.Projectiles();
-        var weapons = Prefabs.Weapons(projectiles);
-        Build.Set(actors, "ProjectilePrefabs", projectiles);
-        Build.Set(actors, "WeaponPrefabs", weapons);
-        Build.Set(actors, "BunnyPrefabs", Prefabs.Bunnies());
-        Build.Set(actors, "CratePrefabs", Prefabs.Crates());
+        Prefabs.Actors(collections.GetComponent<ActorCollection>());
         Prefabs.FX(collections.GetComponent<FXCollection>());
 
         var spawners = Build.Object("Spawners", null).transform;
@@ -86,7 +80,7 @@ public static class MapScene
         }
         Build.Object("Spawn Manager", null, typeof(SpawnManager));
         var crates = Build.Object("Crate Spawner", null, typeof(CrateSpawner)).GetComponent<CrateSpawner>();
-        for (var i = 0; i < weapons.Count; i++)
+        for (var i = 0; i <= WeaponId.Extinguisher; i++)
             crates.WeaponProbabilities.Add(i == WeaponId.Pickaxe || i == WeaponId.Extinguisher ? 0 : 1);
         Build.Object("Background", null, typeof(SceneBackground)).GetComponent<SceneBackground>().Layers = background;
         if (extras != null)

@@ -70,22 +70,45 @@ public static class Prefabs
 
     #region FX
 
+    private static Dictionary<string, FX> _effects;
+    private static List<Projectile> _projectiles;
+    private static List<Weapon> _weapons;
+    private static List<Bunny> _bunnies;
+    private static List<Crate> _crates;
+
+    /// <summary>The effects' prefabs in a scene's collection; like all prefabs, built once and kept until the engine resets.</summary>
     public static void FX(FXCollection fx)
     {
-        Host.Prefab(() =>
+        if (_effects == null || !_effects.Values.First())
+            _effects = Host.Prefab(() => new Dictionary<string, FX>
+            {
+                { "BulletTrailPrefab", Effect<BulletTrailFX>("Bullet Trail", 0.2f, typeof(LineRenderer)) },
+                { "HitParticlesPrefab", Effect<HitParticles>("Hit Particles", 0.5f) },
+                { "LightningArcPrefab", Effect<LightningArc>("Lightning Arc", 0, typeof(LineRenderer)) },
+                { "ExplosionFXPrefab", Build.Set(Effect<ExplosionFX>("Explosion", 0.6f), "Sound", Build.Sound("Explosion", 1)) },
+                { "SoundFXPrefab", Effect<SoundFX>("Sound", 1) },
+                { "SpawnFXPrefab", Effect<SpawnFX>("Spawn", 0.5f) },
+                { "WaterSplashFXPrefab", Effect<WaterSplashFX>("Water Splash", 0.5f) },
+                { "BloodFXPrefab", Effect<BloodFX>("Blood", 1) },
+            });
+        foreach (var effect in _effects)
+            Build.Set(fx, effect.Key, effect.Value);
+    }
+
+    /// <summary>The actors' prefabs in a scene's collection.</summary>
+    public static void Actors(ActorCollection actors)
+    {
+        if (_bunnies == null || !_bunnies[0])
         {
-            Build.Set(fx, "BulletTrailPrefab", Effect<BulletTrailFX>("Bullet Trail", 0.2f, typeof(LineRenderer)));
-            Build.Set(fx, "HitParticlesPrefab", Effect<HitParticles>("Hit Particles", 0.5f));
-            Build.Set(fx, "LightningArcPrefab", Effect<LightningArc>("Lightning Arc", 0, typeof(LineRenderer)));
-            var explosion = Effect<ExplosionFX>("Explosion", 0.6f);
-            Build.Set(explosion, "Sound", Build.Sound("Explosion", 1));
-            Build.Set(fx, "ExplosionFXPrefab", explosion);
-            Build.Set(fx, "SoundFXPrefab", Effect<SoundFX>("Sound", 1));
-            Build.Set(fx, "SpawnFXPrefab", Effect<SpawnFX>("Spawn", 0.5f));
-            Build.Set(fx, "WaterSplashFXPrefab", Effect<WaterSplashFX>("Water Splash", 0.5f));
-            Build.Set(fx, "BloodFXPrefab", Effect<BloodFX>("Blood", 1));
-            return fx;
-        });
+            _projectiles = Projectiles();
+            _weapons = Weapons(_projectiles);
+            _bunnies = Bunnies();
+            _crates = Crates();
+        }
+        Build.Set(actors, "ProjectilePrefabs", _projectiles);
+        Build.Set(actors, "WeaponPrefabs", _weapons);
+        Build.Set(actors, "BunnyPrefabs", _bunnies);
+        Build.Set(actors, "CratePrefabs", _crates);
     }
 
     private static T Effect<T>(string name, float duration, params Type[] components) where T : FX
@@ -103,7 +126,7 @@ public static class Prefabs
     #region Projectiles, weapons and crates
 
     /// <summary>Missile, grenade, contact grenade.</summary>
-    public static List<Projectile> Projectiles()
+    private static List<Projectile> Projectiles()
     {
         return Host.Prefab(() => new List<Projectile>
         {
@@ -134,7 +157,7 @@ public static class Prefabs
     }
 
     /// <summary>A weapon for every id of WeaponId, of the class its name implies.</summary>
-    public static List<Weapon> Weapons(List<Projectile> projectiles)
+    private static List<Weapon> Weapons(List<Projectile> projectiles)
     {
         return Host.Prefab(() => new List<Weapon>
         {
@@ -260,7 +283,7 @@ public static class Prefabs
     }
 
     /// <summary>In the order of CrateSpawner's crates: weapon, ammo, healing, utility, carrots, inventory.</summary>
-    public static List<Crate> Crates()
+    private static List<Crate> Crates()
     {
         return Host.Prefab(() => new List<Crate>
         {
@@ -288,7 +311,7 @@ public static class Prefabs
     #region Bunnies
 
     /// <summary>The four bunnies the lobby names.</summary>
-    public static List<Bunny> Bunnies()
+    private static List<Bunny> Bunnies()
     {
         return Host.Prefab(() => new List<Bunny>
         {
