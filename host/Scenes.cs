@@ -2,7 +2,7 @@ using Nimbus.MapEditing;
 using UnityEngine;
 
 /// <summary>
-/// The scenes in build order, as the Unity player would load them: 0 intro, 1 main menu, then the maps.
+/// The scenes in build order, as the Unity player would load them: 0 intro, 1 main menu, the maps, then the debug scenes.
 /// </summary>
 public static class Scenes
 {
