@@ -26,8 +26,6 @@ namespace UnityEngine
 
         /// Called after each fixed step's FixedUpdates: the physics simulation.
         public static Action PhysicsStep = Physics2DWorld.Step;
-        /// Called once a frame after the Updates.
-        public static readonly List<Action> FrameHooks = new List<Action>();
 
         public static Scene CreationScene => BuildingPrefab ? default : ActiveScene;
 
@@ -241,7 +239,6 @@ namespace UnityEngine
                 Time.EndFixedStep();
             }
             SendAll("Update");
-            foreach (var hook in FrameHooks.ToArray()) hook();
             ResumeCoroutines(c => c.Waiting == null && c.WaitFrame < Time.frameCount
                                   || c.Waiting is WaitForSeconds && Time.time >= c.WaitUntil
                                   || c.Waiting is Coroutine other && other.Done
@@ -393,11 +390,8 @@ namespace UnityEngine
                 _pendingStart.Remove(b);
                 if (b is MonoBehaviour mb) StopAllCoroutines(mb);
             }
-            Destroyed?.Invoke(c);
         }
 
-        /// Lets the stand-in's own registries (physics, audio) drop destroyed components.
-        public static event Action<Component> Destroyed;
 
         #endregion
 

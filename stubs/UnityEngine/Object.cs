@@ -111,7 +111,6 @@ namespace UnityEngine
         internal Transform _transform;
         internal bool _activeSelf = true;
         internal SceneManagement.Scene _scene;
-        internal bool _dontDestroy;
         internal readonly int _order;
         static int _nextOrder;
 
