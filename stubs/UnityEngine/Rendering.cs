@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.dll): rendering, as plain data holders. Nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -91,6 +92,7 @@ namespace UnityEngine
         public void SetColor(string n, Color c) => _properties[n] = c;
         public float GetFloat(string n) => Get(n, 0f);
         public void SetFloat(string n, float f) => _properties[n] = f;
+        internal IEnumerable<KeyValuePair<string, object>> Floats => _properties.Where(p => p.Value is float);
         public Texture GetTexture(string n) => Get<Texture>(n, null);
         public void SetTexture(string n, Texture t) => _properties[n] = t;
     }

@@ -111,6 +111,23 @@ public class GameTests
     }
 
     [Fact]
+    public void TheWheelSwitchesKeyboard1ToAWeaponTakenFromACrateAndBack()
+    {
+        StartMap();
+        var first = Pawn(0);
+        var crate = Play.Find<CollectionManager>().ActorCollection.Create<Crate>(0);
+        crate.CrateSpawner = Play.Find<CrateSpawner>();
+        crate.Position = first.Origin + 0.8f * first.AimDirection;
+        crate.OnSpawn();
+        Host.Step(2);
+        Play.Key(KeyCode.E);
+        Program.Run("scroll 1");
+        Assert.Equal(first.Inventory.Weapons.Last(), first.Inventory.CurrentWeapon);
+        Program.Run("scroll -1");
+        Assert.Equal(WeaponId.Pickaxe, first.Inventory.CurrentWeapon.Id);
+    }
+
+    [Fact]
     public void MeleeHitsKillTheOtherBunnyWhoDropsItsWeaponsScoresAndRespawnsAwayFromTheLiving()
     {
         StartMap();

@@ -150,6 +150,20 @@ public class GamepadTests : IDisposable
     }
 
     [Fact]
+    public void APadConnectedBeforeAMapStartedFromTheCommandLineGetsAPlayerThatMovesWithTheLeftStick()
+    {
+        Play.Start();
+        Host.Reset();
+        Console.SetIn(new System.IO.StringReader("pad 1\nwait 150\n"));
+        Program.Main(new[] { "Hills" });
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<PlayerInfo>().Length);
+        var pawn = UnityEngine.Object.FindObjectsOfType<PlayerInfo>().Single(p => p.PawnController.Source == InputSource.Pad).PawnController.Pawn;
+        var x = pawn.Position.x;
+        Run("axis pad 1 ThumbSticks.Left.X 1", "wait 60");
+        Assert.True(pawn.Position.x > x + 1);
+    }
+
+    [Fact]
     public void AJoystickNoMappingSupportsShowsAsUnsupportedInTheLobby()
     {
         SystemInfo.operatingSystem = "Mac OS X 10.11";
