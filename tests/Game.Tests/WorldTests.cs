@@ -253,6 +253,23 @@ public class WorldTests
     }
 
     [Fact]
+    public void ABunnyFallingIntoWaterSplashesOnceAtTheSurface()
+    {
+        StartMap("Lagoon");
+        var bunny = Pawn(0);
+        bunny.Position = Deep + new Vector2(0, 20);
+        for (var i = 0; i < 120 && Active<WaterSplashFX>().Length == 0; i++)
+            Host.Step();
+        var splash = Active<WaterSplashFX>().Single().transform.position;
+        Assert.Equal(25, splash.y, 3);
+        Assert.InRange(splash.x, bunny.Position.x - 0.5f, bunny.Position.x + 0.5f);
+        Host.Press(KeyCode.D);
+        for (var i = 0; i < 60; i++, Host.Step())
+            Assert.True(Active<WaterSplashFX>().Length <= 1);
+        Assert.Empty(Active<WaterSplashFX>());
+    }
+
+    [Fact]
     public void ABloodSplashNearAnotherOneMergesWithIt()
     {
         StartMap("Hills");

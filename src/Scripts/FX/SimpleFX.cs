@@ -34,6 +34,10 @@ public class BloodFX : FX
 /// <summary>A splash on the water surface; its pool is kept ready.</summary>
 public class WaterSplashFX : FX
 {
+    public void Setup(float time, Vector2 position)
+    {
+        Begin(time, position);
+    }
 }
 
 [RequireComponent(typeof(AudioEmitter))]

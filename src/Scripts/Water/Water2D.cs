@@ -17,12 +17,14 @@ public class Water2D : Singleton<Water2D>
     private readonly Dictionary<Collider2D, PhysicActor> _inside = new Dictionary<Collider2D, PhysicActor>();
     private BoxCollider2D _volume;
     private PhysicManager _physicManager;
+    private CollectionManager _collectionManager;
 
     private void Awake()
     {
         _volume = GetComponent<BoxCollider2D>();
         _volume.isTrigger = true;
         _physicManager = Singleton<PhysicManager>.Find();
+        _collectionManager = Singleton<CollectionManager>.Find();
     }
 
     public bool UnderWater(Vector2 position)
@@ -57,6 +59,13 @@ public class Water2D : Singleton<Water2D>
         if (actor)
         {
             _inside[other] = actor;
+            // A new collider bringing a dry actor in: a splash where it crosses the surface.
+            if (!counted && actor.WateredCount == 0)
+            {
+                var fx = _collectionManager.FXCollection.WaterSplashFXs.Create(true);
+                fx.transform.parent = transform;
+                fx.Setup(Time.time, new Vector2(actor.Position.x, _volume.bounds.max.y));
+            }
             actor.WateredCount++;
         }
     }
