@@ -653,6 +653,7 @@ namespace UnityEngine
         {
             pair.Pts.Clear();
             Collide(ShapeOf(pair.A), ShapeOf(pair.B), pair.Pts);
+            if (pair.A is BoxCollider2D && pair.B is BoxCollider2D) BoxContact(ShapeOf(pair.A), ShapeOf(pair.B), pair.Pts);
         }
 
         static void Prepare(Pair pair, Contact[] contacts)
@@ -804,6 +805,23 @@ namespace UnityEngine
                         var q = b.ClosestOnBoundary(v, out var n);
                         Add(pts, v, n, (q - v).magnitude, sign);
                     }
+        }
+
+        /// Two boxes overlapping deeper than their vertices show (at one place, one inside the other, crossed): a contact
+        /// between their centres along the axis of least overlap.
+        static void BoxContact(Shape a, Shape b, List<Contact> pts)
+        {
+            var c = new Contact { P = (a.Bounds.center + b.Bounds.center) / 2f, D = float.MaxValue };
+            foreach (var s in new[] { a, b })
+                for (var i = 0; i < 2; i++)
+                {
+                    var n = Shape.EdgeNormal(s.SA[i], s.SB[i]);
+                    float amin = a.SA.Min(v => Vector2.Dot(v, n)), amax = a.SA.Max(v => Vector2.Dot(v, n));
+                    float bmin = b.SA.Min(v => Vector2.Dot(v, n)), bmax = b.SA.Max(v => Vector2.Dot(v, n));
+                    if (bmax - amin < c.D) (c.D, c.N) = (bmax - amin, n);
+                    if (amax - bmin < c.D) (c.D, c.N) = (amax - bmin, -n);
+                }
+            if (c.D > pts.Select(p => p.D).DefaultIfEmpty(0f).Max() + Slop) pts.Add(c);
         }
 
         /// A solid polygon against an edge chain: its vertices behind an edge (seen from its centre), and the chain's vertices inside it.

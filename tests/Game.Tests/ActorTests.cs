@@ -146,4 +146,14 @@ public class ActorTests
         Assert.Equal(6, crates.Distinct().Count());
         Assert.All(crates, c => Assert.True(c.IsAlive && c.Id == 2));
     }
+
+    [Fact]
+    public void TwoCratesDroppedAtOnePointEndApart()
+    {
+        StartMap();
+        var first = Drop(new Vector2(30, 45));
+        var second = Drop(new Vector2(30, 45));
+        Play.Wait(3);
+        Assert.True(Vector2.Distance(first.Position, second.Position) > 0.75f);
+    }
 }
