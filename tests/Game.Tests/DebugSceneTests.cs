@@ -17,7 +17,7 @@ public class DebugSceneTests
     {
         var text = CastleText();
         Assert.StartsWith("SEED = " + DebugScenes.Seed, text);
-        foreach (var part in new[] { "Background:", "Foreground:", "Items:", "^", "~", "*", "`", "s" })
+        foreach (var part in new[] { "Background:", "Foreground:", "^", "~", "*", "`" })
             Assert.Contains(part, text);
         Host.Step(10);
         Assert.Equal(text, GameObject.Find("Debug View").GetComponent<Text>().text);

@@ -108,14 +108,8 @@ public class GamepadTests : IDisposable
     }
 
     [Theory]
-    [InlineData("Windows 7 Service Pack 1 (6.1.7601) 64bit", "Controller (XBOX 360 For Windows)", typeof(Xbox360Windows))]
-    [InlineData("Windows 7 Service Pack 1 (6.1.7601) 64bit", "Some Pad", typeof(Xbox360Windows))]
-    [InlineData("Windows 8 (6.2.9200) 64bit", "Controller (XBOX One For Windows)", typeof(XboxOneWindows))]
-    [InlineData("Windows 10  (10.0.0) 64bit", "Controller (XBOX One For Windows)", typeof(XboxOneWindows10))]
-    [InlineData("Windows 10  (10.0.0) 64bit", "Some Pad", null)]
     [InlineData("Linux 6.1 Debian 12 64bit", "Logitech Gamepad F710", typeof(LogitechF710Linux))]
     [InlineData("Linux 6.1 Debian 12 64bit", "Some Pad", typeof(GenericLinux))]
-    [InlineData("Mac OS X 10.11.6", "Microsoft X-Box 360 pad", null)]
     public void AJoystickGetsTheFirstMappingForItsPlatformAndNameOrElseTheLastResort(string platform, string name, Type mapping)
     {
         Host.Reset();

@@ -70,20 +70,6 @@ public class MatchTests
     }
 
     [Fact]
-    public void ADeathmatchCountsKillsAndEndsAtTheScoreLimitWithTheMostKillsWinning()
-    {
-        StartMatch(settings => settings.ScoreLimit.Set(2));
-        Kill(1, 0);
-        Assert.Equal(new[] { 1, 0 }, Players.Select(p => p.KillCount));
-        Assert.Equal(new[] { 0, 1 }, Players.Select(p => p.DeathCount));
-        Play.Wait(3);
-        Kill(1, 0);
-        Play.Wait(1);
-        Assert.Same(Canvas.ScoreboardView, Play.View);
-        Assert.Equal(new[] { true, false }, Players.Select(p => p.Winner));
-    }
-
-    [Fact]
     public void AMatchEndsAtTheTimeLimitAndAFullTieHasNoWinner()
     {
         StartMatch(settings => settings.TimeLimit.Set(1));

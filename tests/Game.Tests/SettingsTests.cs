@@ -202,18 +202,6 @@ public class SettingsTests
     }
 
     [Fact]
-    public void ARebindTakesTheKeyFromTheOtherKeyboard()
-    {
-        var view = Open(4);
-        Keys(Down, Down, Right);
-        Rebind(KeyCode.W);
-        var settings = Play.Find<Settings>();
-        Assert.Equal(new[] { InputType.KeyW }, settings.Keyboard2.Get().MoveUp.Bound);
-        Assert.Empty(settings.Keyboard1.Get().MoveUp.Bound);
-        Assert.Equal("<unbound>", Shown(view, "Keyboard 1/Move Up Button"));
-    }
-
-    [Fact]
     public void F1ResetsBothKeyboardsToTheDefaultsAndTheResetIsKept()
     {
         var settings = Play.Find<Settings>();

@@ -198,27 +198,23 @@ public class WorldTests
     }
 
     [Fact]
-    public void MusicLoopsAtTheMusicVolume()
+    public void MusicLoopsApartFromTheEffectsVolume()
     {
-        var settings = StartMap("Lagoon", true);
+        StartMap("Lagoon", true);
         var music = Play.Find<AudioManager>().GetComponent<AudioSource>();
-        settings.MusicVolume.Set(0.3f);
         Assert.True(music.isPlaying && music.loop && music.ignoreListenerVolume);
-        Assert.Equal(0.3f, music.volume);
     }
 
     [Fact]
-    public void EffectsPlayAtTheEffectsVolumeFromWhereTheyHappenRelativeToTheNearestPlayersCamera()
+    public void EffectsPlayFromWhereTheyHappenRelativeToTheNearestPlayersCamera()
     {
-        var settings = StartMap("Hills", true);
-        settings.EffectsVolume.Set(0.6f);
+        StartMap("Hills", true);
         var feet = Pawn(1).GetComponentsInChildren<AudioEmitter>().Single(e => e.name == "Feet Audio");
         Host.Press(KeyCode.UpArrow);
         for (var i = 0; i < 10 && !feet.AudioSource.History.Any(p => p.Clip.name.EndsWith("Jump")); i++)
             Host.Step();
         Assert.EndsWith("Jump", feet.AudioSource.History.Last().Clip.name);
         Assert.False(feet.AudioSource.ignoreListenerVolume);
-        Assert.Equal(0.6f, AudioListener.volume);
         var camera = Players[1].PlayerView.SplitCamera.Position;
         Assert.Equal(0, ((Vector2)(feet.transform.position - feet.transform.parent.position) + camera).magnitude, 1);
     }

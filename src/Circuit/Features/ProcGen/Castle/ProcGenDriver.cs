@@ -108,9 +108,6 @@ public class ProcGenDriver : MonoBehaviour
 
         debug.AppendLine("\nForeground:\n");
         DrawLayer(castle, debug, Castle.Layer.Foreground);
-
-        debug.AppendLine("\nItems:\n");
-        DrawLayer(castle, debug, Castle.Layer.Items);
         
         _debugView.text = debug.ToString();
     }
