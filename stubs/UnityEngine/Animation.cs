@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.dll): legacy Animation and Animator.
 // No pose is computed: states only keep their time, and the Animator follows its controller's transitions.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +12,6 @@ namespace UnityEngine
     {
         public float length = 1f;
         public WrapMode wrapMode;
-        public bool legacy = true;
     }
 
     public sealed class AnimationState
@@ -28,7 +26,6 @@ namespace UnityEngine
         public string name { get; set; }
         public float time;
         public float speed = 1f;
-        public float weight;
         public bool enabled;
         public WrapMode wrapMode;
         public float length => clip.length;
@@ -60,7 +57,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] => States.FirstOrDefault(s => s.name == name);
         public IEnumerator GetEnumerator() => States.ToArray().GetEnumerator();
-        public bool isPlaying => States.Any(s => s.enabled);
 
         public bool Play() => clip != null && Play(clip.name);
         public bool Play(string name)
@@ -70,20 +66,15 @@ namespace UnityEngine
             foreach (var other in States) other.enabled = false;
             s.enabled = true;
             s.time = 0f;
-            s.weight = 1f;
             return true;
         }
         public void Blend(string name, float targetWeight = 1f, float fadeLength = 0.3f)
         {
             var s = this[name];
             if (s == null) return;
-            s.weight = targetWeight;
             s.enabled = targetWeight > 0f;
         }
-        public void CrossFade(string name) => Play(name);
-        public void CrossFade(string name, float fadeLength) => Play(name);
         public void Stop() { foreach (var s in States) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
 
         void Update()
         {
@@ -131,12 +122,10 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         readonly string _name;
-        internal AnimatorStateInfo(string name, float normalizedTime)
+        internal AnimatorStateInfo(string name)
         {
             _name = name;
-            this.normalizedTime = normalizedTime;
         }
-        public float normalizedTime { get; }
         public bool IsName(string name) => _name == name || _name != null && name.EndsWith("." + _name);
     }
 
@@ -145,7 +134,7 @@ namespace UnityEngine
         readonly Dictionary<string, float> _parameters = new Dictionary<string, float>();
         string _state;
         AnimatorController.Transition _transition;
-        float _stateTime, _transitionTime;
+        float _transitionTime;
 
         public RuntimeAnimatorController runtimeAnimatorController;
         public AnimatorUpdateMode updateMode;
@@ -155,12 +144,9 @@ namespace UnityEngine
 
         public void SetInteger(string n, int v) => _parameters[n] = v;
         public int GetInteger(string n) => _parameters.TryGetValue(n, out var v) ? (int)v : 0;
-        public void SetFloat(string n, float v) => _parameters[n] = v;
-        public float GetFloat(string n) => _parameters.TryGetValue(n, out var v) ? v : 0f;
-        public void Play(string state) { _state = state; _transition = null; _stateTime = 0f; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) =>
-            new AnimatorStateInfo(_state ?? Controller?.EntryState, _stateTime);
+            new AnimatorStateInfo(_state ?? Controller?.EntryState);
 
         void Update()
         {
@@ -168,7 +154,6 @@ namespace UnityEngine
             if (controller == null) return;
             if (_state == null) _state = controller.EntryState;
             var dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
-            _stateTime += dt;
             if (_transition == null)
             {
                 _transition = controller.Transitions.FirstOrDefault(t =>
@@ -181,7 +166,6 @@ namespace UnityEngine
                 if (_transitionTime >= _transition.Duration)
                 {
                     _state = _transition.To;
-                    _stateTime = 0f;
                     _transition = null;
                 }
             }

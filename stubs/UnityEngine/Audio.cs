@@ -15,8 +15,6 @@ namespace UnityEngine
         public struct Played
         {
             public AudioClip Clip;
-            public float Volume;
-            public float Time;
         }
 
         /// Everything this source started, oldest first (clips and one-shots).
@@ -29,7 +27,6 @@ namespace UnityEngine
         public bool ignoreListenerPause;
         public bool ignoreListenerVolume;
         public float spread;
-        public int priority = 128;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         float _startedAt = -1f;
         float _delay;
@@ -47,16 +44,14 @@ namespace UnityEngine
         {
             _startedAt = Now;
             _delay = delay;
-            if (clip != null) History.Add(new Played { Clip = clip, Volume = volume, Time = Now + delay });
+            if (clip != null) History.Add(new Played { Clip = clip });
         }
 
         public void Stop() => _startedAt = -1f;
-        public void Pause() => _startedAt = -1f;
 
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float volumeScale)
         {
-            if (c != null) History.Add(new Played { Clip = c, Volume = volume * volumeScale, Time = Now });
+            if (c != null) History.Add(new Played { Clip = c });
         }
     }
 

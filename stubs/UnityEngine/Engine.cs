@@ -176,7 +176,7 @@ namespace UnityEngine
             var a = Call(b.GetType(), name);
             if (a == null) return;
             try { a(b); }
-            catch (Exception e) { Debug.LogException(e, b); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         public static void Send(Component c, string name, object arg)
@@ -184,7 +184,7 @@ namespace UnityEngine
             var m = FindMethod(c.GetType(), name, new[] { typeof(object) });
             if (m == null) return;
             try { m.Invoke(c, new[] { arg }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException, c); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         /// Sends a message to every enabled behaviour on a GameObject (Unity's SendMessage).
@@ -235,7 +235,6 @@ namespace UnityEngine
                 RunPendingStarts();
                 SendAll("FixedUpdate");
                 PhysicsStep?.Invoke();
-                ResumeCoroutines(c => c.Waiting is WaitForFixedUpdate);
                 Time.EndFixedStep();
             }
             SendAll("Update");
@@ -244,7 +243,6 @@ namespace UnityEngine
                                   || c.Waiting is Coroutine other && other.Done
                                   || !(c.Waiting is YieldInstruction) && c.Waiting != null && c.WaitFrame < Time.frameCount);
             SendAll("LateUpdate");
-            ResumeCoroutines(c => c.Waiting is WaitForEndOfFrame);
             ProcessDestroys();
             if (PendingLoad >= 0)
             {
@@ -277,7 +275,7 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, c.Owner);
+                    Debug.LogException(e);
                     Finish(c);
                     return;
                 }
@@ -311,11 +309,6 @@ namespace UnityEngine
                 if (!c.Owner || !c.Owner.gameObject.activeInHierarchy) { Finish(c); continue; }
                 if (ready(c)) Advance(c);
             }
-        }
-
-        public static void StopCoroutine(Coroutine c)
-        {
-            if (c != null) Finish(c);
         }
 
         public static void StopAllCoroutines(MonoBehaviour owner)
@@ -420,8 +413,7 @@ namespace UnityEngine
             foreach (var go in _objects.ToArray())
                 if (!go._destroyed && go.transform.parent == null && go._scene.IsValid() && go._scene.handle != Scene.DontDestroyOnLoadScene.handle)
                     DestroyNow(go);
-            ActiveScene = new Scene(_nextSceneHandle++, info.Name, index);
-            Time.LevelLoaded();
+            ActiveScene = new Scene(_nextSceneHandle++, info.Name);
             using (Suspend())
                 info.Build();
             foreach (var go in _objects.ToArray())

@@ -11,23 +11,17 @@ namespace UnityEngine.EventSystems
     public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 
     public class BaseEventData
     {
-        readonly EventSystem _eventSystem;
-        public BaseEventData(EventSystem eventSystem) { _eventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
         public bool used { get; private set; }
-        public void Use() => used = true;
         public void Reset() => used = false;
-        public BaseInputModule currentInputModule => _eventSystem ? _eventSystem.currentInputModule : null;
     }
 
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
     }
 
@@ -35,7 +29,6 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public GameObject pointerEnter { get; set; }
-        public Vector2 position { get; set; }
     }
 
     public abstract class UIBehaviour : MonoBehaviour
@@ -57,8 +50,6 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<ICancelHandler> cancelHandler = (h, d) => h.OnCancel(d);
         public static readonly EventFunction<IMoveHandler> moveHandler = (h, d) => h.OnMove((AxisEventData)d);
         public static readonly EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
-        public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, d) => h.OnDeselect(d);
-        public static readonly EventFunction<IUpdateSelectedHandler> updateSelectedHandler = (h, d) => h.OnUpdateSelected(d);
 
         static IEnumerable<T> Handlers<T>(GameObject target) where T : IEventSystemHandler =>
             target == null || !target.activeInHierarchy
@@ -98,8 +89,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
         public GameObject currentSelectedGameObject => _selected;
-        public BaseInputModule currentInputModule => _currentModule;
-        public bool alreadySelecting => _selecting;
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
@@ -113,7 +102,6 @@ namespace UnityEngine.EventSystems
             _selecting = true;
             if (selected != _selected)
             {
-                ExecuteEvents.Execute(_selected, pointer, ExecuteEvents.deselectHandler);
                 _selected = selected;
                 ExecuteEvents.Execute(_selected, pointer, ExecuteEvents.selectHandler);
             }
@@ -205,7 +193,6 @@ namespace UnityEngine.EventSystems
         {
             if (_axisEventData == null) _axisEventData = new AxisEventData(eventSystem);
             _axisEventData.Reset();
-            _axisEventData.moveVector = new Vector2(x, y);
             _axisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
             return _axisEventData;
         }
@@ -231,7 +218,6 @@ namespace UnityEngine.EventSystems
         {
             if (eventSystem.currentSelectedGameObject == null) return false;
             var data = GetBaseEventData();
-            ExecuteEvents.Execute(eventSystem.currentSelectedGameObject, data, ExecuteEvents.updateSelectedHandler);
             return data.used;
         }
     }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.dll): input, fed by the host between frames.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,7 +33,7 @@ namespace UnityEngine
         static readonly HashSet<string> _upNames = new HashSet<string>();
         static readonly List<KeyValuePair<object, bool>> _pending = new List<KeyValuePair<object, bool>>();
         static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-        static Vector3 _mousePosition, _pendingMouse, _lastMouse;
+        static Vector3 _mousePosition, _pendingMouse;
         static Vector2 _pendingScroll;
 
         public static Vector3 mousePosition => _mousePosition;
@@ -46,7 +45,7 @@ namespace UnityEngine
             _held.Clear(); _down.Clear(); _up.Clear();
             _heldNames.Clear(); _downNames.Clear(); _upNames.Clear();
             _pending.Clear(); _axes.Clear();
-            _mousePosition = _pendingMouse = _lastMouse = Vector3.zero;
+            _mousePosition = _pendingMouse = Vector3.zero;
             _pendingScroll = Vector2.zero;
             mouseScrollDelta = Vector2.zero;
             joystickNames = new string[0];
@@ -76,7 +75,6 @@ namespace UnityEngine
                 }
             }
             _pending.Clear();
-            _lastMouse = _mousePosition;
             _mousePosition = _pendingMouse;
             mouseScrollDelta = _pendingScroll;
             _pendingScroll = Vector2.zero;
@@ -89,17 +87,10 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) => _downNames.Contains(name);
         public static bool GetKeyUp(string name) => _upNames.Contains(name);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool anyKey => _held.Count > 0 || _heldNames.Count > 0;
         public static bool anyKeyDown => _down.Count > 0 || _downNames.Count > 0;
 
         public static float GetAxisRaw(string name)
         {
-            switch (name)
-            {
-                case "Mouse X": return (_mousePosition.x - _lastMouse.x) * 0.1f;
-                case "Mouse Y": return (_mousePosition.y - _lastMouse.y) * 0.1f;
-                case "Mouse ScrollWheel": return mouseScrollDelta.y * 0.1f;
-            }
             return _axes.TryGetValue(name, out var v) ? v : 0f;
         }
 

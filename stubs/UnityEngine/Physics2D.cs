@@ -20,7 +20,6 @@ namespace UnityEngine
 
         public static int NameToLayer(string name) => Array.IndexOf(Names, name) is var i && i >= 0 && name != "" ? i : -1;
         public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
-        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public class PhysicsMaterial2D : Object
@@ -37,8 +36,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public float fraction { get; set; }
         public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -47,20 +44,13 @@ namespace UnityEngine
     {
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
-        public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
         public ContactPoint2D[] contacts { get; internal set; } = new ContactPoint2D[0];
-        public Vector2 relativeVelocity { get; internal set; }
-        public bool enabled => true;
     }
 
     public class Rigidbody2D : Component
@@ -87,18 +77,6 @@ namespace UnityEngine
         public float angularVelocity;
 
         public Rigidbody2D() { Physics2DWorld.Bodies.Add(this); Physics2DWorld.BodyGeneration++; }
-
-        public Vector2 position
-        {
-            get => transform.position;
-            set => transform.position = new Vector3(value.x, value.y, transform.position.z);
-        }
-
-        public float rotation
-        {
-            get => transform.eulerAngles.z;
-            set => transform.rotation = Quaternion.Euler(0, 0, value);
-        }
 
         public Vector2 centerOfMass
         {
@@ -287,7 +265,6 @@ namespace UnityEngine
         [SerializeField] Vector2[] _points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
 
         public Vector2[] points { get => (Vector2[])_points.Clone(); set { _points = (Vector2[])value.Clone(); Reshaped(); } }
-        public int pointCount => _points.Length;
 
         internal override Shape BuildShape() =>
             Shape.Chain(_points.Select(v => (Vector2)transform.TransformPoint(v + offset)).ToArray());
@@ -306,10 +283,7 @@ namespace UnityEngine
         public Vector2 connectedAnchor;
     }
 
-    public class HingeJoint2D : AnchoredJoint2D
-    {
-        public bool useLimits;
-    }
+    public class HingeJoint2D : AnchoredJoint2D { }
 
     public struct JointTranslationLimits2D { public float min, max; }
 

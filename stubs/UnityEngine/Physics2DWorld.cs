@@ -889,9 +889,7 @@ namespace UnityEngine
         static Collision2D Collision(Pair p, Collider2D self, Collider2D other, float sign, bool exit) => new Collision2D
         {
             collider = other,
-            otherCollider = self,
-            contacts = exit ? new ContactPoint2D[0] : p.Contacts.Select(c => new ContactPoint2D { point = c.P, normal = c.N * sign, collider = other, otherCollider = self }).ToArray(),
-            relativeVelocity = ((p.RA != null ? p.RA.velocity : Vector2.zero) - (p.RB != null ? p.RB.velocity : Vector2.zero)) * sign,
+            contacts = exit ? new ContactPoint2D[0] : p.Contacts.Select(c => new ContactPoint2D { point = c.P, normal = c.N * sign, otherCollider = self }).ToArray(),
         };
 
         /// To the behaviours on the collider's object and, if elsewhere, on its body's object.

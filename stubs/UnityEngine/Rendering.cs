@@ -9,20 +9,14 @@ namespace UnityEngine
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
-        public TextureWrapMode wrapMode;
     }
-
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     /// A texture with a pixel array.
     public class Texture2D : Texture
     {
         Color[] _pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
-
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
@@ -43,24 +37,11 @@ namespace UnityEngine
         }
         public Color[] GetPixels() => (Color[])_pixels.Clone();
         public void Apply() { }
-        public void Resize(int w, int h)
-        {
-            width = w;
-            height = h;
-            _pixels = new Color[w * h];
-        }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture;
         public Rect rect;
-        public Vector2 pivot;
-        public float pixelsPerUnit = 100f;
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit };
     }
 
     public class Shader : Object
@@ -72,11 +53,9 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
-        public Shader shader;
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
-            shader = source.shader;
             foreach (var p in source._properties) _properties[p.Key] = p.Value;
             name = source.name;
         }
@@ -90,7 +69,6 @@ namespace UnityEngine
 
         public Color GetColor(string n) => Get(n, Color.white);
         public void SetColor(string n, Color c) => _properties[n] = c;
-        public float GetFloat(string n) => Get(n, 0f);
         public void SetFloat(string n, float f) => _properties[n] = f;
         internal IEnumerable<KeyValuePair<string, object>> Floats => _properties.Where(p => p.Value is float);
         public Texture GetTexture(string n) => Get<Texture>(n, null);
@@ -103,25 +81,8 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Vector2[] uv = new Vector2[0];
         public Vector3[] normals = new Vector3[0];
-        public Color[] colors = new Color[0];
-        public Bounds bounds;
 
-        public void Clear()
-        {
-            vertices = new Vector3[0];
-            triangles = new int[0];
-            uv = new Vector2[0];
-            normals = new Vector3[0];
-            colors = new Color[0];
-        }
-
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = new Bounds(); return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (var v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
+        public void RecalculateBounds() { }
 
         public void RecalculateNormals()
         {
@@ -161,17 +122,12 @@ namespace UnityEngine
             set { _materials = new[] { value }; _instanced = true; }
         }
         bool _instanced;
-
-        public Material[] materials { get => _materials; set => _materials = value; }
-
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
     }
 
     public class MeshRenderer : Renderer { }
@@ -194,8 +150,6 @@ namespace UnityEngine
     {
         [SerializeField] Vector3[] _positions = new Vector3[2]; // two, as a new one has in Unity
         public bool useWorldSpace = true;
-        public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1f, endWidth = 1f;
 
         public int positionCount
         {
@@ -210,31 +164,19 @@ namespace UnityEngine
         {
             for (var i = 0; i < positions.Length && i < _positions.Length; i++) _positions[i] = positions[i];
         }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetColors(Color start, Color end) { }
+        public void SetWidth(float start, float end) { }
     }
 
-    public class TrailRenderer : Renderer
-    {
-        public float time = 5f;
-        public float startWidth = 1f, endWidth = 1f;
-        public void Clear() { }
-    }
+    public class TrailRenderer : Renderer { }
 
     /// The legacy particle system: emission is recorded, nothing is simulated.
     public class ParticleEmitter : Component
     {
         public bool emit;
-        public bool enabled = true;
-        public float maxSize = 0.1f;
-        public float maxEnergy = 1f;
         public float minEmission = 10f, maxEmission = 10f;
-        public Vector3 worldVelocity, localVelocity;
-        public bool useWorldSpace = true;
-        public int particleCount { get; private set; }
-        public void Emit() => particleCount++;
-        public void Emit(int count) => particleCount += count;
-        public void ClearParticles() => particleCount = 0;
+        public Vector3 localVelocity;
+        public void ClearParticles() { }
     }
 
     public class ParticleRenderer : Renderer { }
@@ -245,20 +187,8 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        
-        public float depth;
         /// The viewport, in normalized screen coordinates.
         public Rect rect = new Rect(0, 0, 1, 1);
-
-        public static Camera main
-        {
-            get
-            {
-                foreach (Camera c in FindObjectsOfType(typeof(Camera)))
-                    if (c.enabled && c.CompareTag("MainCamera")) return c;
-                return null;
-            }
-        }
 
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
         public float aspect => pixelRect.height == 0 ? 1f : pixelRect.width / pixelRect.height;
@@ -298,11 +228,8 @@ namespace UnityEngine
     public static class Gizmos
     {
         public static Color color = Color.white;
-        public static Matrix4x4 matrix;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
-
-    public struct Matrix4x4 { }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
     public static class Time
     {
         public const float FrameDuration = 1f / 60f;
-        static double _time, _fixedTime, _unscaledTime, _levelLoadTime;
+        static double _time, _fixedTime, _unscaledTime;
         static float _deltaTime, _unscaledDeltaTime;
         static bool _inFixedStep;
 
@@ -29,7 +29,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            _time = _fixedTime = _unscaledTime = _levelLoadTime = 0;
+            _time = _fixedTime = _unscaledTime = 0;
             _deltaTime = _unscaledDeltaTime = 0;
             _inFixedStep = false;
             timeScale = 1f;
@@ -55,8 +55,6 @@ namespace UnityEngine
         }
 
         internal static void EndFixedStep() => _inFixedStep = false;
-
-        internal static void LevelLoaded() => _levelLoadTime = _time;
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -76,21 +74,12 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(CultureInfo.InvariantCulture, format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => LogFormat(format, args);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(CultureInfo.InvariantCulture, format, args));
         public static void LogWarningFormat(Object context, string format, params object[] args) => LogWarningFormat(format, args);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(CultureInfo.InvariantCulture, format, args));
-        public static void LogErrorFormat(Object context, string format, params object[] args) => LogErrorFormat(format, args);
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
     }
 
     public enum RuntimePlatform { WindowsPlayer = 2, LinuxPlayer = 13, OSXPlayer = 1 }
@@ -115,15 +104,10 @@ namespace UnityEngine
         }
 
         public static bool isEditor => false;
-        public static bool isPlaying => true;
         /// Follows SystemInfo.operatingSystem.
         public static RuntimePlatform platform => SystemInfo.operatingSystem.StartsWith("Windows") ? RuntimePlatform.WindowsPlayer
             : SystemInfo.operatingSystem.StartsWith("Mac") ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static void LoadLevel(int index) => SceneManagement.SceneManager.LoadScene(index);
-
-        /// Set by the host: what Quit does.
-        public static Action Quitting;
-        public static void Quit() => Quitting?.Invoke();
     }
 
     /// Kept in a file under Application.persistentDataPath, written at every change.
@@ -183,8 +167,6 @@ namespace UnityEngine
     {
         public int width;
         public int height;
-        public int refreshRate;
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
     public static class Screen
@@ -195,9 +177,9 @@ namespace UnityEngine
 
         public static Resolution[] resolutions => new[]
         {
-            new Resolution { width = 1280, height = 720, refreshRate = 60 },
-            new Resolution { width = 1600, height = 900, refreshRate = 60 },
-            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+            new Resolution { width = 1280, height = 720 },
+            new Resolution { width = 1600, height = 900 },
+            new Resolution { width = 1920, height = 1080 },
         };
 
 
@@ -225,16 +207,14 @@ namespace UnityEngine.SceneManagement
     {
         internal readonly int handle;
         public string name { get; }
-        public int buildIndex { get; }
 
-        internal Scene(int handle, string name, int buildIndex)
+        internal Scene(int handle, string name)
         {
             this.handle = handle;
             this.name = name;
-            this.buildIndex = buildIndex;
         }
 
-        internal static readonly Scene DontDestroyOnLoadScene = new Scene(-1, "DontDestroyOnLoad", -1);
+        internal static readonly Scene DontDestroyOnLoadScene = new Scene(-1, "DontDestroyOnLoad");
 
         public bool IsValid() => handle != 0;
     }
@@ -262,7 +242,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<Entry> _scenes = new List<Entry>();
 
         public static void Clear() => _scenes.Clear();
-        public static int Count => _scenes.Count;
         public static void Add(string name, Action build) => _scenes.Add(new Entry { Name = name, Build = build });
 
         public static Entry Get(int index)

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.UI.dll): canvas, graphics, selectables and layout data.
 using System;
-using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
@@ -13,7 +12,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode;
         public Camera worldCamera;
-        public int sortingOrder;
         public float scaleFactor = 1f;
 
         void Update()
@@ -90,15 +88,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         public Sprite sprite;
-        public Type type;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
     }
 
     [Serializable]
@@ -114,7 +104,7 @@ namespace UnityEngine.UI
     }
 
     /// Navigation follows the explicit neighbours only: the stand-in has no layout to search.
-    public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler
     {
         [SerializeField] Navigation m_Navigation;
         [SerializeField] bool m_Interactable = true;
@@ -148,13 +138,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
-
-        public virtual void Select()
-        {
-            if (EventSystem.current == null || EventSystem.current.alreadySelecting) return;
-            EventSystem.current.SetSelectedGameObject(gameObject);
-        }
     }
 
     public class Button : Selectable, ISubmitHandler
