@@ -37,6 +37,18 @@ public class GameTests
         Play.Wait(0.5f);
     }
 
+    /// <summary>Puts a crate of the kind where the bunny aims and presses E.</summary>
+    private static Crate TakeCrate(Bunny bunny, int kind)
+    {
+        var crate = Play.Find<CollectionManager>().ActorCollection.Create<Crate>(kind);
+        crate.CrateSpawner = Play.Find<CrateSpawner>();
+        crate.Position = bunny.Origin + 0.8f * bunny.AimDirection;
+        crate.OnSpawn();
+        Host.Step(2);
+        Play.Key(KeyCode.E);
+        return crate;
+    }
+
     private static void Slash()
     {
         Play.Key(KeyCode.Mouse0);
@@ -93,12 +105,7 @@ public class GameTests
         Play.Key(KeyCode.Q);
         Assert.Equal(WeaponId.Pickaxe, first.Inventory.CurrentWeapon.Id);
 
-        var crate = Play.Find<CollectionManager>().ActorCollection.Create<Crate>(2);
-        crate.CrateSpawner = Play.Find<CrateSpawner>();
-        crate.Position = first.Origin + 0.8f * first.AimDirection;
-        crate.OnSpawn();
-        Host.Step(2);
-        Play.Key(KeyCode.E);
+        var crate = TakeCrate(first, 2);
         Assert.False(crate.IsAlive);
 
         x = second.Position.x;
@@ -115,12 +122,7 @@ public class GameTests
     {
         StartMap();
         var first = Pawn(0);
-        var crate = Play.Find<CollectionManager>().ActorCollection.Create<Crate>(0);
-        crate.CrateSpawner = Play.Find<CrateSpawner>();
-        crate.Position = first.Origin + 0.8f * first.AimDirection;
-        crate.OnSpawn();
-        Host.Step(2);
-        Play.Key(KeyCode.E);
+        TakeCrate(first, 0);
         Program.Run("scroll 1");
         Assert.Equal(first.Inventory.Weapons.Last(), first.Inventory.CurrentWeapon);
         Program.Run("scroll -1");
