@@ -27,7 +27,7 @@ public class NewGame : MonoBehaviour
 		for (int i = 0; i < array.Length; i++)
 		{
 			NewGame original = array[i];
-			UnityEngine.Object.Destroy(original);
+			UnityEngine.Object.Destroy(original.gameObject);
 		}
 		GameObject gameObject = new GameObject("New Game Parameters", new Type[]
 		{

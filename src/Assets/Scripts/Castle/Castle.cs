@@ -335,7 +335,7 @@ public class Castle
     private bool Chance(float chance)
     {
         var f = chance * 100f;
-        var i = _rng.Range32(0, 101);
-        return i <= f;
+        var i = _rng.Range32(0, 100);
+        return i < f;
     }
 }

@@ -102,7 +102,7 @@ public class MainCanvas : Singleton<MainCanvas> {
 
     private void UnlockCursor(bool show = true) {
         Cursor.lockState = CursorLockMode.None;
-        Cursor.visible = false;
+        Cursor.visible = show;
     }
 
     private void PlaySound(Sound sound) {

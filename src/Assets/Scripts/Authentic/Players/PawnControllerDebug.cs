@@ -7,9 +7,9 @@ public class PawnControllerDebug
 	{
 		public float Current;
 
-		public float Min;
+		public float Min = float.MaxValue;
 
-		public float Max;
+		public float Max = float.MinValue;
 
 		public void Set(float @new)
 		{

@@ -71,7 +71,7 @@ public class DeformedEllipseTerrain
     private void MakeCircle()
     {
         float angle = 0;
-        int pointCount = Mathf.RoundToInt(1f / AngleStep) + 1;
+        int pointCount = Mathf.RoundToInt(1f / AngleStep);
         for (int i = 0; i < pointCount; ++i)
         {
             angle += 2f * Mathf.PI * AngleStep;
