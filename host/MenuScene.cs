@@ -179,11 +179,10 @@ public static class MenuScene
         item.navigation = nav;
     }
 
-    /// <summary>A slider with its value label and arrows. Left lowers it: MenuSlider steps down toward its direction.</summary>
+    /// <summary>A slider with its value label and arrows, left to right.</summary>
     public static MenuSlider Slider(Transform parent, string label, MenuSliderSettings.ValueType type, float step)
     {
         var slider = Build.UI<MenuSlider>(label + " Slider", parent);
-        Build.Set(slider, "m_Direction", UnityEngine.UI.Slider.Direction.RightToLeft);
         Build.Text("Label", slider.transform, label);
         var settings = slider.GetComponent<MenuSliderSettings>();
         settings.Label = Build.Text("Value", slider.transform, "").gameObject;

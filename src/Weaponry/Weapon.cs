@@ -160,6 +160,8 @@ public abstract class Weapon : Equipable
         RessetAnchorWrappers();
 
         if (equipped) {
+            _equipping = true;
+            _equipSoundFired = false;
             EquipStartTime = Time.time;
             UpdateEquip();
         } else {

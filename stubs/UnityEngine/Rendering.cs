@@ -36,6 +36,7 @@ namespace UnityEngine
             if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c;
         }
         public Color[] GetPixels() => (Color[])_pixels.Clone();
+        public void SetPixels(Color[] colors) => colors.CopyTo(_pixels, 0);
         public void Apply() { }
     }
 

@@ -6,9 +6,9 @@ public class ClippingTests
 {
     private static readonly Polygon Square = PolygonFactory.Rectangle(new Rect(0, 0, 10, 10), false);
 
-    private static Polygon Box(float x, float y, float w, float h)
+    private static Polygon Box(float x, float y, float w, float h, bool inverted = false)
     {
-        return PolygonFactory.Rectangle(new Rect(x, y, w, h), false);
+        return PolygonFactory.Rectangle(new Rect(x, y, w, h), inverted);
     }
 
     [Fact]
@@ -68,5 +68,18 @@ public class ClippingTests
         var result = Polygon.Clipping(u, Box(-1, 8, 12, 4), Polygon.Operation.Union, null);
         Assert.Single(result, p => p.Area > 0);
         Assert.Equal(-36, result.Single(p => p.Area < 0).Area, 3);
+    }
+
+    [Fact]
+    public void FlatteningJoinsAHoleToTheOuterEdgeItMeetsBeforeAnotherHole()
+    {
+        var u = new Polygon(new[]
+        {
+            new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 10), new Vector2(8, 10),
+            new Vector2(8, 2), new Vector2(2, 2), new Vector2(2, 10), new Vector2(0, 10),
+        });
+        var flat = Assert.Single(FlattenPolygons.Flatten(new[] { u, Box(0.5f, 5, 1, 1, true), Box(8.5f, 4.5f, 1, 2, true) }.ToList()));
+        var v = flat.Vertices;
+        Assert.DoesNotContain(Enumerable.Range(0, v.Length).Select(i => (v[i] + v[(i + 1) % v.Length]) / 2), m => m.x > 2 && m.x < 8 && m.y > 2);
     }
 }

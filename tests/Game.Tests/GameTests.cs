@@ -127,6 +127,9 @@ public class GameTests
         Assert.Equal(first.Inventory.Weapons.Last(), first.Inventory.CurrentWeapon);
         Program.Run("scroll -1");
         Assert.Equal(WeaponId.Pickaxe, first.Inventory.CurrentWeapon.Id);
+        Assert.False(first.Inventory.CurrentWeapon.Ready());
+        Play.Wait(0.6f);
+        Assert.True(first.Inventory.CurrentWeapon.Ready());
     }
 
     [Fact]

@@ -119,6 +119,10 @@ public class GamepadTests : IDisposable
         pad.UpdateStatus();
         Assert.Equal(mapping, pad.Mapping?.GetType());
         Assert.Equal(new[] { true, mapping != null }, new[] { pad.IsAttached, pad.IsUsable });
+
+        // The D-pad's Y axis is down positive, as on the other Linux pads.
+        Run("axis joystick 1 analog 7 1");
+        Assert.Equal(mapping == typeof(LogitechF710Linux), Read(pad, InputType.PadDPadDown).IsHeld);
     }
 
     [Fact]
@@ -148,7 +152,7 @@ public class GamepadTests : IDisposable
     {
         Play.Start();
         Host.Reset();
-        Console.SetIn(new System.IO.StringReader("pad 1\nwait 150\n"));
+        Console.SetIn(new System.IO.StringReader("# a pad first\n\npad 1\nwait 150\n"));
         Program.Main(new[] { "Hills" });
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<PlayerInfo>().Length);
         var pawn = UnityEngine.Object.FindObjectsOfType<PlayerInfo>().Single(p => p.PawnController.Source == InputSource.Pad).PawnController.Pawn;

@@ -46,14 +46,20 @@ public class TerrainTests
         var playable = terrain.Layers.Single(l => l.Order == 0);
         var depth = terrain.Layers.Single(l => l.Order == 1);
         float before = Area(playable), depthBefore = Area(depth);
+        var displays = Object.FindObjectsOfType<PolygonDisplay>();
+        var meshes = displays.Select(d => d.GetComponent<MeshFilter>().sharedMesh).ToArray();
 
         terrain.RemoveGround(new Vector2(42.5f, 12.5f), 1.5f, false);
+        Host.Step();
 
         Assert.InRange(before - Area(playable), 0.9f * Mathf.PI * 2.25f, Mathf.PI * 2.25f);
         Assert.InRange(depthBefore - Area(depth), 0.01f, 0.9f * (before - Area(playable)));
         Assert.False(Solid(new Vector2(42.5f, 12.5f)));
         var hit = Physics2D.Raycast(new Vector2(42.5f, 12.5f), Vector2.right, 5, 1 << LayerMask.NameToLayer("Terrain Raycast"));
         Assert.InRange(hit.distance, 1.4f, 1.5f);
+        // A display given a new polygon lets its old mesh go.
+        Assert.Contains(displays, d => d.GetComponent<MeshFilter>().sharedMesh != meshes[System.Array.IndexOf(displays, d)]);
+        Assert.All(displays.Zip(meshes, (d, m) => m == null || d.GetComponent<MeshFilter>().sharedMesh == m), Assert.True);
     }
 
     [Fact]

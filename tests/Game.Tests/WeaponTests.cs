@@ -102,6 +102,13 @@ public class WeaponTests
         Play.Wait(1.2f);
         Assert.Equal(new[] { 12, 47 }, new[] { gun.ClipAmmo, gun.Ammo });
 
+        // Without a reload clip in its animation, it reloads all the same.
+        Play.Key(KeyCode.Mouse0);
+        Build.Set(gun, "_aniReload", null);
+        Play.Key(KeyCode.R);
+        Play.Wait(1.2f);
+        Assert.Equal(new[] { 12, 46 }, new[] { gun.ClipAmmo, gun.Ammo });
+
         var camera = Player(0).PlayerView.SplitCamera.Camera;
         var size = camera.orthographicSize;
         Host.Press(KeyCode.Mouse1);

@@ -79,6 +79,14 @@ public class WorldTests
         Play.Wait(2.5f);
         Assert.True(Pawn(0).IsAlive);
         Assert.Equal(0, Pawn(0).WateredCount);
+
+        // A bunny that no player controls drowns too.
+        var left = Pawn(0);
+        Players[0].PawnController.Pawn = null;
+        Build.Set(left, "DiveBreadthTime", 2f);
+        left.Position = Deep;
+        Play.Wait(3.5f);
+        Assert.True(left.Health < 1);
     }
 
     [Fact]
@@ -156,6 +164,14 @@ public class WorldTests
             Assert.True(bunny.Velocity.magnitude < 0.1f);
         }
         Assert.InRange((crate.Position - PlanetCentre).magnitude, 25, 31);
+
+        // Projecting on the ground leaves an actor that ignores overlap as it was.
+        var layer = bunny.gameObject.layer;
+        bunny.IgnoreOverlap = true;
+        Vector2 ground;
+        Assert.True(bunny.ProjectOnGround(10, out ground) && bunny.IgnoreOverlap);
+        bunny.IgnoreOverlap = false;
+        Assert.Equal(layer, bunny.gameObject.layer);
     }
 
     [Fact]

@@ -17,16 +17,16 @@ public class MenuSlider : Slider
 		_moveHandlers = new Dictionary<MoveDirection, Func<bool>>
 		{
 			{
-				MoveDirection.Left, () => MoveIf(true, () => FindSelectableOnLeft(), Direction.RightToLeft)
+				MoveDirection.Left, () => MoveIf(true, () => FindSelectableOnLeft(), Direction.LeftToRight)
 			},
 			{
-				MoveDirection.Up, () => MoveIf(false, () => FindSelectableOnUp(), Direction.BottomToTop)
+				MoveDirection.Up, () => MoveIf(false, () => FindSelectableOnUp(), Direction.TopToBottom)
 			},
 			{
-				MoveDirection.Down, () => MoveIf(false, () => FindSelectableOnDown(), Direction.TopToBottom)
+				MoveDirection.Down, () => MoveIf(false, () => FindSelectableOnDown(), Direction.BottomToTop)
 			},
 			{
-				MoveDirection.Right, () => MoveIf(true, () => FindSelectableOnRight(), Direction.LeftToRight)
+				MoveDirection.Right, () => MoveIf(true, () => FindSelectableOnRight(), Direction.RightToLeft)
 			},
 		};
 	}
@@ -76,6 +76,7 @@ public class MenuSlider : Slider
 	{
 		if (_settings.Label != null)
 		{
+			onValueChanged.RemoveListener(UpdateLabel);
 			onValueChanged.AddListener(UpdateLabel);
 			UpdateLabel(value);
 		}

@@ -95,6 +95,8 @@ public class PolygonDisplay : MonoBehaviour
 		mesh.RecalculateNormals();
 		mesh.RecalculateBounds();
 
+		if (_meshFilter.sharedMesh)
+			Destroy(_meshFilter.sharedMesh);
 		_meshFilter.mesh = mesh;
 	}
 }

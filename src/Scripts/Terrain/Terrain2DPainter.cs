@@ -85,6 +85,7 @@ public class Terrain2DPainter : Singleton<Terrain2DPainter>
 		{
 			var size = Mathf.CeilToInt(ground.GroundRect.width * PixelsPerUnit);
 			texture = new Texture2D(size, size);
+			texture.SetPixels(new Color[size * size]);
 			display.GroundMaterial.SetTexture(PaintTexture, texture);
 		}
 

@@ -722,12 +722,13 @@ public abstract class PhysicActor : Actor
 
         Vector2 from = (Vector2)Position + localBoxCenter;
 
+        bool ignoreOverlap = IgnoreOverlap;
         IgnoreOverlap = true;
 
         bool success = PhysicManager.BoxCastOnGround(from, OverlapBounds.size, transform.eulerAngles.z,
             -transform.up, range, out point);
 
-        IgnoreOverlap = false;
+        IgnoreOverlap = ignoreOverlap;
 
         point -= localBoxCenter;
 

@@ -126,7 +126,7 @@ public static class FlattenPolygons
 			Vector2 entering;
 			int edge1;
 			int edge2;
-			int crossedClip = GetCrossedClip(current, subject.Clips, exiting, out entering, out edge1, out edge2);
+			int crossedClip = GetCrossedClip(current, subject.Clips, subject.Polygon, exiting, out entering, out edge1, out edge2);
 			if (crossedClip < 0)
 			{
 				// Merge with subject instead.
@@ -199,7 +199,7 @@ public static class FlattenPolygons
 		return edge1 != -1;
 	}
 
-	private static int GetCrossedClip(Clip current, List<Clip> clips, int exiting, out Vector2 entering, out int edge1, out int edge2)
+	private static int GetCrossedClip(Clip current, List<Clip> clips, Polygon outer, int exiting, out Vector2 entering, out int edge1, out int edge2)
 	{
 		int found = -1;
 		entering = new Vector2();
@@ -208,6 +208,11 @@ public static class FlattenPolygons
 		float min = float.MaxValue;
 		
 		var exitPoint = current.Polygon.Vertices[exiting];
+		// A clip is crossed only if the ray meets it before the outer polygon's edge.
+		if (GetEnteringPoint(exitPoint, outer, out entering, out edge1, out edge2))
+		{
+			min = entering.x - exitPoint.x;
+		}
 	
 		for (int i = 0; i < clips.Count; i++)
 		{

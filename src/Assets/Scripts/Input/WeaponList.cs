@@ -64,7 +64,7 @@ public class WeaponList : MonoBehaviour
 
     public void SetWeapons(ReadOnlyCollection<Weapon> weapons)
     {
-        _usedImagesCount = weapons.Count % 2 != 0 ? weapons.Count : weapons.Count + 1;
+        _usedImagesCount = weapons.Count % 2 != 0 || weapons.Count == 0 ? weapons.Count : weapons.Count + 1;
         _currentWeapons = weapons;
 
         while (_weaponImages.Count < _usedImagesCount)

@@ -76,7 +76,8 @@ public class UserDataContractResolver : DefaultContractResolver
 		
 		foreach (Type serializableType in UserDataContractResolver._serializableTypes)
 		{
-			if (serializableType.IsAssignableFrom(type))
+			if (serializableType.IsAssignableFrom(type) || serializableType.IsGenericTypeDefinition &&
+				type.GetInterfaces().Concat(new[] { type }).Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == serializableType))
 			{
 				return true;
 			}

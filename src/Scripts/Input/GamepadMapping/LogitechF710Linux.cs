@@ -48,6 +48,6 @@ public class LogitechF710Linux : BaseGamepadMapping {
             true);
 
         AddAxis(InputType.PadDPadX, InputType.PadDPadLeft, InputType.PadDPadRight, new AxisSource(6));
-        AddAxis(InputType.PadDPadY, InputType.PadDPadDown, InputType.PadDPadUp, new AxisSource(7));
+        AddAxis(InputType.PadDPadY, InputType.PadDPadDown, InputType.PadDPadUp, new AxisSource(7), true);
     }
 }

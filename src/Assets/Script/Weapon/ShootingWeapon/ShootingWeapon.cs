@@ -314,7 +314,8 @@ public abstract class ShootingWeapon : Weapon
 
     private void UpdateReload(float state)
     {
-        _aniReload.speed = 1f / ReloadTime;
+        if (_aniReload)
+            _aniReload.speed = 1f / ReloadTime;
 
         if (ProgressiveReload)
         {
@@ -346,12 +347,14 @@ public abstract class ShootingWeapon : Weapon
                 if ((_reloadCancel && refillNow) || ClipAmmo == ClipCapacity || Ammo == 0)
                 {
                     state = AniProgressiveFinalize + (state - AniProgressiveLoopMiddle);
-                    _aniReload.time = state;
+                    if (_aniReload)
+                        _aniReload.time = state;
                 }
                 else if (state >= AniProgressiveLoopEnd)
                 {
                     state = AniProgressiveLoopStart + (state - AniProgressiveLoopEnd);
-                    _aniReload.time = state;
+                    if (_aniReload)
+                        _aniReload.time = state;
                     _clipRefilled = false;
                 }
             }

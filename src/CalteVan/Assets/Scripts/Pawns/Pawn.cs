@@ -375,7 +375,7 @@ public abstract class Pawn : SplashingActor
 
                     DestructionManager.Apply(new DrownEffect
                     {
-                        Player = PawnController.PlayerInfo, Pawn = this, EventTime = _diveTime, Duration = t
+                        Player = PawnController ? PawnController.PlayerInfo : null, Pawn = this, EventTime = _diveTime, Duration = t
                     });
                 }
             }
