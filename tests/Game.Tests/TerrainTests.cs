@@ -58,8 +58,9 @@ public class TerrainTests
         var hit = Physics2D.Raycast(new Vector2(42.5f, 12.5f), Vector2.right, 5, 1 << LayerMask.NameToLayer("Terrain Raycast"));
         Assert.InRange(hit.distance, 1.4f, 1.5f);
         // A display given a new polygon lets its old mesh go.
-        Assert.Contains(displays, d => d.GetComponent<MeshFilter>().sharedMesh != meshes[System.Array.IndexOf(displays, d)]);
-        Assert.All(displays.Zip(meshes, (d, m) => m == null || d.GetComponent<MeshFilter>().sharedMesh == m), Assert.True);
+        var kept = displays.Zip(meshes, (d, m) => d.GetComponent<MeshFilter>().sharedMesh == m).ToArray();
+        Assert.Contains(false, kept);
+        Assert.All(meshes.Where((m, i) => !kept[i]), m => Assert.True(m == null));
     }
 
     [Fact]

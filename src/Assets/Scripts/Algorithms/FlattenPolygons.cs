@@ -129,8 +129,8 @@ public static class FlattenPolygons
 			int crossedClip = GetCrossedClip(current, subject.Clips, subject.Polygon, exiting, out entering, out edge1, out edge2);
 			if (crossedClip < 0)
 			{
-				// Merge with subject instead.
-				if (GetEnteringPoint(current.Polygon.Vertices[exiting], subject.Polygon, out entering, out edge1, out edge2))
+				// Merge with subject instead, where GetCrossedClip found the ray entering it.
+				if (edge1 != -1)
 				{
 					subject.Polygon = Join(current.Polygon, subject.Polygon, exiting, entering, edge1, edge2);
 				}
