@@ -11,7 +11,7 @@ public class BindingTableSetting : BaseSetting
     private readonly Func<BindingTable> _defaults;
     private BindingTable _table;
 
-    private static readonly JsonSerializerSettings Json = new JsonSerializerSettings
+    private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
     {
         ObjectCreationHandling = ObjectCreationHandling.Replace
     };
@@ -42,7 +42,7 @@ public class BindingTableSetting : BaseSetting
         try
         {
             var table = _defaults();
-            JsonConvert.PopulateObject(PlayerPrefs.GetString(Name), table, Json);
+            JsonConvert.PopulateObject(PlayerPrefs.GetString(Name), table, JsonSettings);
             _table = table;
         }
         catch (JsonException e)
@@ -66,7 +66,7 @@ public class BindingTableSetting : BaseSetting
 
     public override void RawSet(object value)
     {
-        JsonConvert.PopulateObject((string) value, _table, Json);
+        JsonConvert.PopulateObject((string) value, _table, JsonSettings);
         Notify();
     }
 }

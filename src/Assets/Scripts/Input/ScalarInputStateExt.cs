@@ -1,9 +1,7 @@
-using System.Collections.Generic;
-
 public static class ScalarInputStateExt
 {
     public static void UpdateWithBinding(this ScalarInputState state, InputBroker broker, object sender, DeviceFilter filter, BindingTable.Binding binding)
     {
-        state.Update(broker.GetState(sender, filter, (IEnumerable<InputType>)binding.Bound));
+        state.Update(broker.GetState(sender, filter, binding.Bound));
     }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -72,8 +71,8 @@ public class UIInputModule : StandaloneInputModule
     {
         _lastSubmitState = _thisSubmitState;
         _lastCancelState = _thisCancelState;
-        _thisSubmitState = _inputBroker.GetState(this, DeviceFilter.Any, (IEnumerable<InputType>)_submit.Bound).IsDown;
-        _thisCancelState = _inputBroker.GetState(this, DeviceFilter.Any, (IEnumerable<InputType>)_cancel.Bound).IsDown;
+        _thisSubmitState = _inputBroker.GetState(this, DeviceFilter.Any, _submit.Bound).IsDown;
+        _thisCancelState = _inputBroker.GetState(this, DeviceFilter.Any, _cancel.Bound).IsDown;
     }
     
     private void UpdateVector()

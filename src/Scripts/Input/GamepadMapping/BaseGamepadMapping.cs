@@ -71,7 +71,7 @@ public abstract class BaseGamepadMapping {
         Meta = string.Empty;
         _lowerDeadZone = 0.3f;
         _upperDeadZone = 1;
-        _mapped = new Mapping[171];
+        _mapped = new Mapping[(int) InputType.Last + 1];
         SupportedPlatforms = new string[0];
         ExcludePlatforms = new string[0];
         JoystickNames = new string[0];
