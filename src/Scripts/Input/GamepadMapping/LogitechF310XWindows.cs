@@ -38,11 +38,8 @@ public class LogitechF310XWindows : BaseGamepadMapping {
         Add(InputType.PadStart, new ButtonSource(7));
 
         // NOTE: Both LT and RT always stay at the same value
-        var sourceLeft = MappedRange.ZeroToOne;
-        Add(InputType.PadLeftTrigger, new AxisSource(2), false, sourceLeft, MappedRange.ZeroToOne);
-
-        var sourceRight = MappedRange.ZeroToMinusOne;
-        Add(InputType.PadRightTrigger, new AxisSource(2), false, sourceRight, MappedRange.ZeroToOne);
+        Add(InputType.PadLeftTrigger, new AxisSource(2), false, MappedRange.ZeroToOne, MappedRange.ZeroToOne);
+        Add(InputType.PadRightTrigger, new AxisSource(2), false, MappedRange.ZeroToMinusOne, MappedRange.ZeroToOne);
 
         AddAxis(InputType.PadLeftStickX, InputType.PadLeftStickLeft, InputType.PadLeftStickRight, new AxisSource(0));
         AddAxis(InputType.PadLeftStickY, InputType.PadLeftStickDown, InputType.PadLeftStickUp, new AxisSource(1), true);
