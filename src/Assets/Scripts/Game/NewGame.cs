@@ -1,5 +1,4 @@
 using Nimbus.MapEditing;
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,47 +14,41 @@ public class NewGame : MonoBehaviour
 		public Params(GameSettings settings, params PlayerProfile[] profile)
 		{
 			this.Settings = settings.Clone();
-			this.Players = profile.ToArray<PlayerProfile>();
+			this.Players = profile.ToArray();
 		}
 	}
 
-	private NewGame.Params _packet;
+	private Params _packet;
 
-	public static void Prepare(NewGame.Params @params)
+	public static void Prepare(Params @params)
 	{
-		NewGame[] array = UnityEngine.Object.FindObjectsOfType<NewGame>();
-		for (int i = 0; i < array.Length; i++)
+		foreach (NewGame original in FindObjectsOfType<NewGame>())
 		{
-			NewGame original = array[i];
-			UnityEngine.Object.Destroy(original.gameObject);
+			Destroy(original.gameObject);
 		}
-		GameObject gameObject = new GameObject("New Game Parameters", new Type[]
-		{
-			typeof(NewGame)
-		});
-		UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		GameObject gameObject = new GameObject("New Game Parameters", typeof(NewGame));
+		DontDestroyOnLoad(gameObject);
 		NewGame component = gameObject.GetComponent<NewGame>();
 		component._packet = @params;
-		UnityEngine.Object.FindObjectOfType<MainCanvas>().StartGame();
+		FindObjectOfType<MainCanvas>().StartGame();
 	}
 
 	public static void Load()
 	{
-		int index = UnityEngine.Object.FindObjectOfType<NewGame>()._packet.Settings.Map.Get();
+		int index = FindObjectOfType<NewGame>()._packet.Settings.Map.Get();
 		string[] maps = MapList.GetMaps();
-		string text = maps[index];
-		SceneManager.LoadScene(text);
+		SceneManager.LoadScene(maps[index]);
 	}
 
-	public static NewGame.Params Begin()
+	public static Params Begin()
 	{
-		NewGame newGame = UnityEngine.Object.FindObjectOfType<NewGame>();
+		NewGame newGame = FindObjectOfType<NewGame>();
 		if (newGame == null)
 		{
 			return null;
 		}
-		NewGame.Params packet = newGame._packet;
-		UnityEngine.Object.Destroy(newGame.gameObject);
+		Params packet = newGame._packet;
+		Destroy(newGame.gameObject);
 		return packet;
 	}
 }

@@ -116,7 +116,7 @@ public class MainCanvas : Singleton<MainCanvas> {
         if (_currentView.PreviousView == null) {
             // Reset from disclaimer screen to main/pause menu
             var defaultView = Mode == MenuMode.Main
-                ? (MenuView)MainMenuView
+                ? MainMenuView
                 : GameMenuView;
             if (_currentView != defaultView) {
 	            _eventSystem.SetSelectedGameObject(null);

@@ -27,15 +27,12 @@ public class GameSettings
 	public GameSettings()
 	{
 		this.Registry = new SettingRegistry(true, null);
-		string[] array = (from x in GameModeRegistry.GetAllVisible()
-		select x.Name).ToArray<string>();
+		string[] modes = GameModeRegistry.GetAllVisible().Select(x => x.Name).ToArray();
 		string[] maps = Nimbus.MapEditing.MapList.GetMaps();
-		int num = array.Length - 1;
-		int num2 = Nimbus.MapEditing.MapList.GetMaps().Length - 1;
-		this.GameMode = this.Registry.Int("Game.Mode", 0, 0, num);
-		this.Map = this.Registry.Int("Game.Map", 0, 0, num2);
+		this.GameMode = this.Registry.Int("Game.Mode", 0, 0, modes.Length - 1);
+		this.Map = this.Registry.Int("Game.Map", 0, 0, maps.Length - 1);
 		this.PlayerRespawnTime = this.Registry.Float("Game.Respawn", 2f, 0f, 10f);
-		this.GameMode.Choices = array;
+		this.GameMode.Choices = modes;
 		this.Map.Choices = maps;
 		this.WeaponSpawnSpeed = this.Registry.Float("Game.WeaponSpawn", 0.6f, 0f, 1f);
 		this.AmmoSpawnSpeed = this.Registry.Float("Game.AmmoSpawn", 0.1f, 0f, 1f);
@@ -47,18 +44,18 @@ public class GameSettings
 
 	public void Load()
 	{
-		foreach (BaseSetting current in this.Registry)
+		foreach (BaseSetting setting in this.Registry)
 		{
-			current.Load();
+			setting.Load();
 		}
 	}
 
 	public virtual GameSettings Clone()
 	{
 		GameSettings gameSettings = this.CreateSelf();
-		foreach (BaseSetting current in this.Registry)
+		foreach (BaseSetting setting in this.Registry)
 		{
-			gameSettings.Registry[current.Name].RawSet(current.RawGet());
+			gameSettings.Registry[setting.Name].RawSet(setting.RawGet());
 		}
 		return gameSettings;
 	}

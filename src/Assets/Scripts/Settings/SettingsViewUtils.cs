@@ -19,11 +19,11 @@ public class SettingsViewUtils
     MenuSlider slider,
     float? min,
     float? max,
-    bool int_,
+    bool wholeNumbers,
     float value,
     UnityAction<float> listener)
   {
-    slider.wholeNumbers = int_;
+    slider.wholeNumbers = wholeNumbers;
     if (min.HasValue) slider.minValue = min.Value;
     if (max.HasValue) slider.maxValue = max.Value;
     slider.value = value;

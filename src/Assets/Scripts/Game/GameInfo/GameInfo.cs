@@ -19,7 +19,7 @@ public class GameInfo : Singleton<GameInfo>
     private GameSettings _settings;
 
     [SerializeField]
-    private string _debugGameMode = "ffa";
+    private string _debugGameMode = DeathmatchMode.Id;
 
     private void Awake()
     {

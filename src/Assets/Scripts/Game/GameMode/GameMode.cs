@@ -63,8 +63,8 @@ public abstract class GameMode : MonoBehaviour
 
     public virtual void OnPlayerSpawn(BasePlayerInfo player, Pawn pawn)
     {
-        GiveWeapon(pawn, 22);   // melee
-        GiveWeapon(pawn, 0);    // default weapon
+        GiveWeapon(pawn, WeaponId.Extinguisher);
+        GiveWeapon(pawn, WeaponId.Pickaxe);    // default weapon
     }
 
     public virtual void OnPlayerDie(BasePlayerInfo player)

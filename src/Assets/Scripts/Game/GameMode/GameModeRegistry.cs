@@ -32,11 +32,11 @@ public static class GameModeRegistry
 
         ById[string.Empty] = Cinematic;
 
-        Add<DeathmatchMode>("ffa", "Deathmatch");
-        Add<GunGameMode>("gungame", "Gun Game");
-        Add<TrainingMode>("training", "Training", false);
-        Add<GetTheCarrotMode>("getcarrot", "Get the Carrot!", false);
-        Add<TeamDeathmatchMode>("team", "Team Deathmatch", false);
+        Add<DeathmatchMode>(DeathmatchMode.Id, "Deathmatch");
+        Add<GunGameMode>(GunGameMode.Id, "Gun Game");
+        Add<TrainingMode>(TrainingMode.Id, "Training", false);
+        Add<GetTheCarrotMode>(GetTheCarrotMode.Id, "Get the Carrot!", false);
+        Add<TeamDeathmatchMode>(TeamDeathmatchMode.Id, "Team Deathmatch", false);
     }
 
     private static void Add<T>(string id, string name, bool visible = true)

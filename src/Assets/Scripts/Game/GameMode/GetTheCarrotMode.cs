@@ -15,21 +15,12 @@ public class GetTheCarrotMode : GameMode
 		set
 		{
 			this._inShop = value;
-			PlayerView[] playerViews = this.PlayerViews;
-			int i = 0;
-			int num = playerViews.Length;
-			while (i < num)
+			foreach (PlayerView playerView in this.PlayerViews)
 			{
-				PlayerView playerView = playerViews[i];
 				playerView.HudVisible = !this._inShop;
 				playerView.Shop.SetActive(this._inShop);
-				i++;
 			}
 		}
-	}
-
-	public GetTheCarrotMode()
-	{
 	}
 
 	protected override void OnStartGame()

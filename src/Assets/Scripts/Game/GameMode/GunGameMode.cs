@@ -17,7 +17,7 @@ public class GunGameMode : GameMode
 		public LevelDef(string name, int weapon, bool isMelee = false, int? required = null)
 		{
 			this.Weapon = weapon;
-			this.Required = ((!required.HasValue) ? 2 : required.Value);
+			this.Required = required ?? KillsRequired;
 			this.Name = name;
 			this.IsMelee = isMelee;
 		}
@@ -31,26 +31,26 @@ public class GunGameMode : GameMode
 
 	private Dictionary<BasePlayerInfo, int> _playerProgress;
 
-	private readonly GunGameMode.LevelDef[] _progression = new GunGameMode.LevelDef[]
+	private readonly LevelDef[] _progression = new LevelDef[]
 	{
-		new GunGameMode.LevelDef("Bazooka", 15, false, null),
-		new GunGameMode.LevelDef("Grenade Launcher", 21, false, null),
-		new GunGameMode.LevelDef("Bren", 12, false, null),
-		new GunGameMode.LevelDef("M60", 11, false, null),
-		new GunGameMode.LevelDef("Barret", 14, false, null),
-		new GunGameMode.LevelDef("R700", 13, false, null),
-		new GunGameMode.LevelDef("AK47", 10, false, null),
-		new GunGameMode.LevelDef("M4", 9, false, null),
-		new GunGameMode.LevelDef("MP5", 6, false, null),
-		new GunGameMode.LevelDef("Uzi", 5, false, null),
-		new GunGameMode.LevelDef("Pump-action Shotgun", 8, false, null),
-		new GunGameMode.LevelDef("Sawed-off Shotgun", 7, false, null),
-		new GunGameMode.LevelDef("Magnum", 4, false, null),
-		new GunGameMode.LevelDef("Colt", 3, false, null),
-		new GunGameMode.LevelDef("Glock", 2, false, null),
-		new GunGameMode.LevelDef("Longsword", 17, true, null),
-		new GunGameMode.LevelDef("Knife", 18, true, null),
-		new GunGameMode.LevelDef("Victory", -1, false, new int?(1))
+		new LevelDef("Bazooka", WeaponId.Bazooka),
+		new LevelDef("Grenade Launcher", WeaponId.GrenadeLauncher),
+		new LevelDef("Bren", WeaponId.Bren),
+		new LevelDef("M60", WeaponId.M60),
+		new LevelDef("Barret", WeaponId.Barrett),
+		new LevelDef("R700", WeaponId.R700),
+		new LevelDef("AK47", WeaponId.Ak47),
+		new LevelDef("M4", WeaponId.M4),
+		new LevelDef("MP5", WeaponId.Mp5),
+		new LevelDef("Uzi", WeaponId.Uzi),
+		new LevelDef("Pump-action Shotgun", WeaponId.PumpAction),
+		new LevelDef("Sawed-off Shotgun", WeaponId.SawedOff),
+		new LevelDef("Magnum", WeaponId.Magnum),
+		new LevelDef("Colt", WeaponId.Colt911),
+		new LevelDef("Glock", WeaponId.Glock),
+		new LevelDef("Longsword", WeaponId.Longsword, true),
+		new LevelDef("Knife", WeaponId.Knife, true),
+		new LevelDef("Victory", -1, false, 1)
 	};
 
 	private int MaxLevel
@@ -59,10 +59,6 @@ public class GunGameMode : GameMode
 		{
 			return this._progression.Length - 1;
 		}
-	}
-
-	public GunGameMode()
-	{
 	}
 
 	public override void OnPlayerDie(BasePlayerInfo player)
@@ -84,8 +80,8 @@ public class GunGameMode : GameMode
 
 	protected override void OnStartGame()
 	{
-		this._playerLevel = Enumerable.ToDictionary<BasePlayerInfo, BasePlayerInfo, int>(this.Players, (BasePlayerInfo x) => x, (BasePlayerInfo x) => 0);
-		this._playerProgress = Enumerable.ToDictionary<BasePlayerInfo, BasePlayerInfo, int>(this.Players, (BasePlayerInfo x) => x, (BasePlayerInfo x) => 0);
+		this._playerLevel = this.Players.ToDictionary(x => x, x => 0);
+		this._playerProgress = this.Players.ToDictionary(x => x, x => 0);
 		this.CrateSpawner.DisableAllCrates();
 		this.CrateSpawner.EnableCrate(CrateSpawner.StandardCrate.Ammo);
 		this.CrateSpawner.EnableCrate(CrateSpawner.StandardCrate.Healing);
@@ -98,22 +94,22 @@ public class GunGameMode : GameMode
 
 	public override void UpdateHud(HUD hud, BasePlayerInfo player)
 	{
-		int num = this._playerProgress[player];
-		int num2 = this._playerLevel[player];
-		int num3 = 0;
+		int progress = this._playerProgress[player];
+		int level = this._playerLevel[player];
+		int required = 0;
 		int weaponId = -1;
 		bool isMelee = false;
-		if (num2 < this.MaxLevel)
+		if (level < this.MaxLevel)
 		{
-			num3 = this._progression[num2 + 1].Required;
-			weaponId = this._progression[num2 + 1].Weapon;
-			isMelee = this._progression[num2 + 1].IsMelee;
+			required = this._progression[level + 1].Required;
+			weaponId = this._progression[level + 1].Weapon;
+			isMelee = this._progression[level + 1].IsMelee;
 		}
 		hud.DisplayWeaponOnPickup = false;
 		base.UpdateHud(hud, player);
-		if (num3 > 0)
+		if (required > 0)
 		{
-			hud.SetInfo(string.Format("{0} / {1}", num, num3));
+			hud.SetInfo(string.Format("{0} / {1}", progress, required));
 		}
 		else
 		{
@@ -135,8 +131,8 @@ public class GunGameMode : GameMode
 
 	private int GetWeaponFor(BasePlayerInfo player)
 	{
-		int num = this._playerLevel[player];
-		return this._progression[num].Weapon;
+		int level = this._playerLevel[player];
+		return this._progression[level].Weapon;
 	}
 
 	private void MaybeAwardWeapon(BasePlayerInfo player)
@@ -152,32 +148,28 @@ public class GunGameMode : GameMode
 		int weaponId = this.GetWeaponFor(player);
 		pawn.Inventory.Clear();
 		GiveWeapon(pawn, weaponId);
-		GiveWeapon(pawn, 22);
+		GiveWeapon(pawn, WeaponId.Extinguisher);
 	}
 
 	private void ChangeLevel(BasePlayerInfo player, int delta)
 	{
-		int num = this._playerLevel[player];
-		this._playerLevel[player] = Mathf.Clamp(num + delta, 0, this._progression.Length - 1);
+		int level = this._playerLevel[player];
+		this._playerLevel[player] = Mathf.Clamp(level + delta, 0, this._progression.Length - 1);
 	}
 
 	private void AdvanceProgress(BasePlayerInfo player)
 	{
-		int num = this._playerLevel[player];
-		Dictionary<BasePlayerInfo, int> playerProgress;
-		BasePlayerInfo key;
-		(playerProgress = this._playerProgress)[key = player] = playerProgress[key] + 1;
-		if (num < this.MaxLevel && this._playerProgress[player] >= this._progression[num + 1].Required)
+		int level = this._playerLevel[player];
+		this._playerProgress[player]++;
+		if (level < this.MaxLevel && this._playerProgress[player] >= this._progression[level + 1].Required)
 		{
 			this._playerProgress[player] = 0;
 			this.ChangeLevel(player, 1);
 			if (this._playerLevel[player] == this.MaxLevel)
 			{
-				BasePlayerInfo[] players = this.Players;
-				for (int i = 0; i < players.Length; i++)
+				foreach (BasePlayerInfo other in this.Players)
 				{
-					BasePlayerInfo basePlayerInfo = players[i];
-					basePlayerInfo.Winner = false;
+					other.Winner = false;
 				}
 				player.Winner = true;
 				this.GameInfo.FinishGame();

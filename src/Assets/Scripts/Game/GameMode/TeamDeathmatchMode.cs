@@ -1,8 +1,4 @@
 public class TeamDeathmatchMode : GameMode
 {
 	public const string Id = "team";
-
-	public TeamDeathmatchMode()
-	{
-	}
 }

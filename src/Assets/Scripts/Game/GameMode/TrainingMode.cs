@@ -11,8 +11,8 @@ public class TrainingMode : GameMode
 
 	private readonly int[] _aiBannedWeapons = new int[]
 	{
-		22,
-		16
+		WeaponId.Extinguisher,
+		WeaponId.GravityGun
 	};
 
 	private TrainingSettings TrainingSettings
@@ -23,32 +23,28 @@ public class TrainingMode : GameMode
 		}
 	}
 
-	public TrainingMode()
-	{
-	}
-
 	protected override void SetUpPlayers(BasePlayerInfo[] humanPlayers)
 	{
-		int num = this.TrainingSettings.BotCount.Get();
-		int num2 = this.CollectionManager.ActorCollection.Count<Bunny>();
-		BasePlayerInfo[] array = new BasePlayerInfo[humanPlayers.Length + num];
-		humanPlayers.CopyTo(array, 0);
-		this._ai = new RandomAIPlayer[num];
+		int botCount = this.TrainingSettings.BotCount.Get();
+		int bunnyCount = this.CollectionManager.ActorCollection.Count<Bunny>();
+		BasePlayerInfo[] players = new BasePlayerInfo[humanPlayers.Length + botCount];
+		humanPlayers.CopyTo(players, 0);
+		this._ai = new RandomAIPlayer[botCount];
 		for (int i = 0; i < humanPlayers.Length; i++)
 		{
-			array[i].BunnyType = this.TrainingSettings.BunnyType.Get();
+			players[i].BunnyType = this.TrainingSettings.BunnyType.Get();
 		}
-		for (int j = 0; j < num; j++)
+		for (int j = 0; j < botCount; j++)
 		{
-			int num3 = humanPlayers.Length + j;
+			int playerNumber = humanPlayers.Length + j;
 			string playerName = "AI " + (j + 1);
-			RandomAIPlayer randomAIPlayer = UnityEngine.Object.Instantiate<RandomAIPlayer>(this.TrainingSettings.AIPrefab);
-			array[num3] = randomAIPlayer.gameObject.AddComponent<AIPlayerInfo>();
-			array[num3].BunnyType = j % num2;
-			array[num3].Initialize(this.GameInfo, playerName, num3);
+			RandomAIPlayer randomAIPlayer = Instantiate(this.TrainingSettings.AIPrefab);
+			players[playerNumber] = randomAIPlayer.gameObject.AddComponent<AIPlayerInfo>();
+			players[playerNumber].BunnyType = j % bunnyCount;
+			players[playerNumber].Initialize(this.GameInfo, playerName, playerNumber);
 			this._ai[j] = randomAIPlayer.GetComponent<RandomAIPlayer>();
 		}
-		this.Players = array;
+		this.Players = players;
 	}
 
 	public override void OnPlayerSpawn(BasePlayerInfo player, Pawn pawn)
@@ -67,13 +63,13 @@ public class TrainingMode : GameMode
 	private int PickAIWeapon()
 	{
 		ActorCollection actorCollection = this.CollectionManager.ActorCollection;
-		int num = actorCollection.Count<Weapon>();
-		int num2;
+		int weaponCount = actorCollection.Count<Weapon>();
+		int weaponId;
 		do
 		{
-			num2 = UnityEngine.Random.Range(0, num);
+			weaponId = UnityEngine.Random.Range(0, weaponCount);
 		}
-		while (this._aiBannedWeapons.Contains(num2));
-		return num2;
+		while (this._aiBannedWeapons.Contains(weaponId));
+		return weaponId;
 	}
 }

@@ -1,6 +1,3 @@
 public class AIPlayerInfo : BasePlayerInfo
 {
-	public AIPlayerInfo()
-	{
-	}
 }

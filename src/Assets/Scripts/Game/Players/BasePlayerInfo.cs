@@ -20,10 +20,6 @@ public abstract class BasePlayerInfo : MonoBehaviour
 
 	public PawnController PawnController { get; protected set; }
 
-	protected BasePlayerInfo()
-	{
-	}
-
 	private void Awake()
 	{
 		base.name = "Unnamed Player";

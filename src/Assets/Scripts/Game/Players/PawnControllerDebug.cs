@@ -11,46 +11,46 @@ public class PawnControllerDebug
 
 		public float Max = float.MinValue;
 
-		public void Set(float @new)
+		public void Set(float value)
 		{
-			this.Current = @new;
-			this.Min = Mathf.Min(this.Min, @new);
-			this.Max = Mathf.Max(this.Max, @new);
+			this.Current = value;
+			this.Min = Mathf.Min(this.Min, value);
+			this.Max = Mathf.Max(this.Max, value);
 		}
 	}
 
 	private class State
 	{
-		public PawnControllerDebug.StateValue Value;
+		public StateValue Value;
 
-		public PawnControllerDebug.StateValue RawValue;
+		public StateValue RawValue;
 
 		public State()
 		{
-			this.Value = new PawnControllerDebug.StateValue();
+			this.Value = new StateValue();
 		}
 	}
 
-	private Dictionary<string, PawnControllerDebug.State> _state;
+	private Dictionary<string, State> _state;
 
 	public PawnControllerDebug()
 	{
-		this._state = new Dictionary<string, PawnControllerDebug.State>();
+		this._state = new Dictionary<string, State>();
 	}
 
 	public void Add(string name, float value, float? rawValue = null)
 	{
-		PawnControllerDebug.State state;
+		State state;
 		if (!this._state.TryGetValue(name, out state))
 		{
-			state = new PawnControllerDebug.State();
+			state = new State();
 			this._state[name] = state;
 		}
 		if (rawValue.HasValue)
 		{
 			if (state.RawValue == null)
 			{
-				state.RawValue = new PawnControllerDebug.StateValue();
+				state.RawValue = new StateValue();
 			}
 			state.RawValue.Set(rawValue.Value);
 		}
@@ -62,26 +62,22 @@ public class PawnControllerDebug
 		Rect position = new Rect(x, y, width, height);
 		Rect rect = new Rect(x + 5f, y + 5f, width, lineHeight);
 		GUI.Box(position, string.Empty);
-		using (Dictionary<string, PawnControllerDebug.State>.Enumerator enumerator = this._state.GetEnumerator())
+		foreach (KeyValuePair<string, State> pair in this._state)
 		{
-			while (enumerator.MoveNext())
+			State value = pair.Value;
+			rect.x = x + 5f;
+			GUI.Label(rect, string.Format("{0}:", pair.Key));
+			rect.x += 15f;
+			rect.y += rect.height + 5f;
+			this.DrawState(ref rect, "Value", value.Value);
+			if (value.RawValue != null)
 			{
-				KeyValuePair<string, PawnControllerDebug.State> current = enumerator.Current;
-				PawnControllerDebug.State value = current.Value;
-				rect.x = x + 5f;
-				GUI.Label(rect, string.Format("{0}:", current.Key));
-				rect.x += 15f;
-				rect.y += rect.height + 5f;
-				this.DrawState(ref rect, "Value", value.Value);
-				if (value.RawValue != null)
-				{
-					this.DrawState(ref rect, "Raw value", value.RawValue);
-				}
+				this.DrawState(ref rect, "Raw value", value.RawValue);
 			}
 		}
 	}
 
-	private void DrawState(ref Rect rect, string name, PawnControllerDebug.StateValue value)
+	private void DrawState(ref Rect rect, string name, StateValue value)
 	{
 		float x = rect.x;
 		GUI.Label(rect, string.Format("{0}:", name));

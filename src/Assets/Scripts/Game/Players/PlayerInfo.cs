@@ -4,10 +4,6 @@ public class PlayerInfo : BasePlayerInfo
 {
 	public PlayerView PlayerView { get; private set; }
 
-	public PlayerInfo()
-	{
-	}
-
 	public void Initialize(GameInfo gameInfo, string playerName, int playerNumber, PlayerView playerView)
 	{
 		this.Initialize(gameInfo, playerName, playerNumber);

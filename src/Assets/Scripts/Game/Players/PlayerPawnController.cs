@@ -59,7 +59,7 @@ public class PlayerPawnController : PawnController
 			base.Pawn = value;
 			if (this.Pawn)
 			{
-				this._aimPosition = Vector2.right * (float)this.Pawn.Direction;
+				this._aimPosition = Vector2.right * this.Pawn.Direction;
 			}
 		}
 	}
@@ -94,7 +94,7 @@ public class PlayerPawnController : PawnController
 	{
 		get
 		{
-			return this._lastMoveVector.y < 0.25f && this._moveVector.y >= 0.25f;
+			return this._lastMoveVector.y < JumpThreshold && this._moveVector.y >= JumpThreshold;
 		}
 	}
 
@@ -102,7 +102,7 @@ public class PlayerPawnController : PawnController
 	{
 		get
 		{
-			return !this.InputJumpDown && this._moveVector.y >= 0.25f;
+			return !this.InputJumpDown && this._moveVector.y >= JumpThreshold;
 		}
 	}
 
@@ -110,7 +110,7 @@ public class PlayerPawnController : PawnController
 	{
 		get
 		{
-			return this._lastMoveVector.y >= 0.25f && this._moveVector.y < 0.25f;
+			return this._lastMoveVector.y >= JumpThreshold && this._moveVector.y < JumpThreshold;
 		}
 	}
 
@@ -247,7 +247,7 @@ public class PlayerPawnController : PawnController
 		}
 		else
 		{
-			this._devices = Enumerable.ToArray<DeviceId>(this._inputBroker.Devices.Keys);
+			this._devices = this._inputBroker.Devices.Keys.ToArray();
 		}
 		this._activeDevice = this._inputBroker.Devices[this._devices[0]];
 	}
@@ -266,10 +266,8 @@ public class PlayerPawnController : PawnController
 
 	private void UpdateState(Func<BindingTable, bool> updateWithTable)
 	{
-		DeviceId[] devices = this._devices;
-		for (int i = 0; i < devices.Length; i++)
+		foreach (DeviceId deviceId in this._devices)
 		{
-			DeviceId deviceId = devices[i];
 			BindingTable bindingTable = Settings.GetBindingTable(deviceId, this._settings);
 			if (updateWithTable(bindingTable))
 			{
@@ -303,34 +301,34 @@ public class PlayerPawnController : PawnController
 
 	private void UpdateAimPosition(Vector2 aimVector)
 	{
-		float num;
+		float zoom;
 		if (this.ZoomMode)
 		{
 			Weapon currentWeapon = this.Pawn.Inventory.CurrentWeapon;
 			if (this.InputFireAltDown)
 			{
-				this._aimPosition = Quaternion.Euler(0f, 0f, (float)(-(float)this.Pawn.Direction) * this.Pawn.AimAngle) * Vector2.right * ((float)this.Pawn.Direction * currentWeapon.CalcZoom() / currentWeapon.Zoom);
+				this._aimPosition = Quaternion.Euler(0f, 0f, -this.Pawn.Direction * this.Pawn.AimAngle) * Vector2.right * (this.Pawn.Direction * currentWeapon.CalcZoom() / currentWeapon.Zoom);
 			}
-			num = currentWeapon.Zoom;
+			zoom = currentWeapon.Zoom;
 		}
 		else
 		{
-			num = 2f;
+			zoom = Weapon.DefaultZoom;
 		}
 		switch (this.Source)
 		{
 		case InputSource.KeyboardMouse:
-			aimVector *= this._inputScaler.MouseScale / num;
+			aimVector *= this._inputScaler.MouseScale / zoom;
 			this._aimPosition += aimVector;
 			break;
 		case InputSource.KeyboardOnly:
-			aimVector *= this._inputScaler.KeyboardScale / num;
+			aimVector *= this._inputScaler.KeyboardScale / zoom;
 			this._aimPosition += aimVector;
 			break;
 		case InputSource.Pad:
 			aimVector.x *= aimVector.x * Mathf.Sign(aimVector.x);
 			aimVector.y *= aimVector.y * Mathf.Sign(aimVector.y);
-			aimVector *= this._inputScaler.PadScale / num;
+			aimVector *= this._inputScaler.PadScale / zoom;
 			this._aimPosition += aimVector;
 			break;
 		}
@@ -350,10 +348,10 @@ public class PlayerPawnController : PawnController
 	{
 		if (vector != Vector2.zero)
 		{
-			float num = vector.magnitude;
-			if (num > 1f)
+			float magnitude = vector.magnitude;
+			if (magnitude > 1f)
 			{
-				vector /= num;
+				vector /= magnitude;
 			}
 		}
 		return vector;
@@ -365,17 +363,17 @@ public class PlayerPawnController : PawnController
 		{
 			return;
 		}
-		this.UpdateState((BindingTable t) => this.UpdateAxis(this._moveX, t.MoveLeft, t.MoveRight));
-		this.UpdateState((BindingTable t) => this.UpdateAxis(this._moveY, t.MoveDown, t.MoveUp));
-		this.UpdateState((BindingTable t) => this.UpdateAxis(this._aimX, t.AimLeft, t.AimRight));
-		this.UpdateState((BindingTable t) => this.UpdateAxis(this._aimY, t.AimDown, t.AimUp));
-		this.UpdateState((BindingTable t) => this.UpdateButton(this._interact, t.Interact));
-		this.UpdateState((BindingTable t) => this.UpdateButton(this._fire, t.Fire));
-		this.UpdateState((BindingTable t) => this.UpdateButton(this._altFire, t.AltFire));
-		this.UpdateState((BindingTable t) => this.UpdateButton(this._reload, t.Reload));
-		this.UpdateState((BindingTable t) => this.UpdateButton(this._quickEquip, t.QuickEquip));
-		this.UpdateState((BindingTable t) => this.UpdateButton(this._nextWeapon, t.NextWeapon));
-		this.UpdateState((BindingTable t) => this.UpdateButton(this._prevWeapon, t.PrevWeapon));
+		this.UpdateState(t => this.UpdateAxis(this._moveX, t.MoveLeft, t.MoveRight));
+		this.UpdateState(t => this.UpdateAxis(this._moveY, t.MoveDown, t.MoveUp));
+		this.UpdateState(t => this.UpdateAxis(this._aimX, t.AimLeft, t.AimRight));
+		this.UpdateState(t => this.UpdateAxis(this._aimY, t.AimDown, t.AimUp));
+		this.UpdateState(t => this.UpdateButton(this._interact, t.Interact));
+		this.UpdateState(t => this.UpdateButton(this._fire, t.Fire));
+		this.UpdateState(t => this.UpdateButton(this._altFire, t.AltFire));
+		this.UpdateState(t => this.UpdateButton(this._reload, t.Reload));
+		this.UpdateState(t => this.UpdateButton(this._quickEquip, t.QuickEquip));
+		this.UpdateState(t => this.UpdateButton(this._nextWeapon, t.NextWeapon));
+		this.UpdateState(t => this.UpdateButton(this._prevWeapon, t.PrevWeapon));
 		this._lastMoveVector = this._moveVector;
 		this.UpdateAimPosition(this.GetAimVector());
 		this.UpdateMove(this.GetMoveVector());

@@ -10,10 +10,10 @@ public class PlayerProfile
 
 	public PlayerProfile(DeviceId deviceId, BaseInputDevice device)
 	{
-		this.DeviceId = new DeviceId?(deviceId);
+		this.DeviceId = deviceId;
 		this.Device = device;
 		this.BunnyType = 0;
-		this.Filter = new DeviceFilter(this.DeviceId, new InputSource?(device.SourceType));
+		this.Filter = new DeviceFilter(this.DeviceId, device.SourceType);
 	}
 
 	public PlayerProfile()

@@ -96,7 +96,7 @@ public class PlayerView : MonoBehaviour
             Hud.UpdateHealthGroup(_currentPawn);
 
             ShootingWeapon shootingWeapon = weapon as ShootingWeapon;
-            float zoom = shootingWeapon ? shootingWeapon.SpreadAngle : 0f;
+            float spreadAngle = shootingWeapon ? shootingWeapon.SpreadAngle : 0f;
 
             if (_controller.ZoomMode)
             {
@@ -106,14 +106,14 @@ public class PlayerView : MonoBehaviour
 
                 SplitCamera.UpdateZoom(zoomFactor);
                 Crosshair.DrawAimAndSpread(_currentPawn.Origin,
-                    _currentPawn.AimDirection, weapon.CalcZoom(), zoom);
+                    _currentPawn.AimDirection, weapon.CalcZoom(), spreadAngle);
                 Crosshair.DrawAimPosition(_currentPawn.Origin + _currentPawn.AimPosition * factor);
             }
             else
             {
                 SplitCamera.UpdateZoom(0f);
-                Crosshair.DrawAimAndSpread(_currentPawn.Origin, _currentPawn.AimDirection, 2f, zoom);
-                Crosshair.DrawAimPosition(_currentPawn.Origin + _currentPawn.AimPosition * 2);
+                Crosshair.DrawAimAndSpread(_currentPawn.Origin, _currentPawn.AimDirection, Weapon.DefaultZoom, spreadAngle);
+                Crosshair.DrawAimPosition(_currentPawn.Origin + _currentPawn.AimPosition * Weapon.DefaultZoom);
             }
 
             SplitCamera.FollowPawn(_currentPawn, false);
