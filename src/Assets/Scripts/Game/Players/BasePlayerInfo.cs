@@ -22,8 +22,8 @@ public abstract class BasePlayerInfo : MonoBehaviour
 
 	private void Awake()
 	{
-		base.name = "Unnamed Player";
-		this.PawnController = base.GetComponent<PawnController>();
+		this.name = "Unnamed Player";
+		this.PawnController = this.GetComponent<PawnController>();
 		this.PawnController.PlayerInfo = this;
 		this.CollectionManager = Singleton<CollectionManager>.Find();
 	}
@@ -31,15 +31,15 @@ public abstract class BasePlayerInfo : MonoBehaviour
 	public void Initialize(GameInfo gameInfo, string playerName, int playerNumber)
 	{
 		this.GameInfo = gameInfo;
-		base.name = playerName;
+		this.name = playerName;
 		this.PlayerNumber = playerNumber;
 	}
 
 	public virtual Pawn CreatePawn()
 	{
-		Bunny pawn = this.CollectionManager.ActorCollection.Create<Bunny>(this.BunnyType, false);
+		Bunny pawn = this.CollectionManager.ActorCollection.Create<Bunny>(this.BunnyType);
 		pawn.transform.parent = this.GameInfo.transform;
-		pawn.name = base.name + " Pawn";
+		pawn.name = this.name + " Pawn";
 		pawn.Direction = ((UnityEngine.Random.value <= 0.5f) ? -1 : 1);
 		this.PawnController.Pawn = pawn;
 		return pawn;
