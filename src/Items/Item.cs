@@ -2,7 +2,4 @@ using UnityEngine;
 
 public abstract class Item : PhysicActor
 {
-	protected Item()
-    {
-	}
 }

@@ -10,10 +10,6 @@ public abstract class AerodynamicProjectile : ExplosiveProjectile
     [SerializeField] protected float AirLiftingForce = 1;
     [SerializeField] protected float AirBrakingForce = 0.2F;
     
-	protected AerodynamicProjectile()
-    {
-    }
-    
 	protected override void FixedUpdate()
     {
 		base.FixedUpdate();

@@ -2,7 +2,4 @@ using UnityEngine;
 
 public class Grenade : AerodynamicProjectile
 {
-	public Grenade()
-    {
-    }
 }

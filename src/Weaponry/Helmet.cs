@@ -2,7 +2,4 @@ using UnityEngine;
 
 public class Helmet : Wearable
 {
-	public Helmet()
-    {
-    }
 }

@@ -2,7 +2,4 @@ using UnityEngine;
 
 public class Jetpack : Wearable
 {
-	public Jetpack()
-    {
-    }
 }

@@ -2,7 +2,4 @@ using UnityEngine;
 
 public class Mine : ExplosiveProjectile
 {
-	public Mine()
-    {
-    }
 }

@@ -2,7 +2,4 @@ using UnityEngine;
 
 public abstract class SpecialWeapon : Weapon
 {
-	protected SpecialWeapon()
-    {
-	}
 }

@@ -2,7 +2,4 @@ using UnityEngine;
 
 public class Vest : Wearable
 {
-	public Vest()
-    {
-    }
 }

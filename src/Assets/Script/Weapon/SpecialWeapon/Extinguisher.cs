@@ -18,10 +18,6 @@ public class Extinguisher : SpecialWeapon
 	private float _maxEmission;
 	private Vector3 _velocity;
 
-    public Extinguisher()
-    {
-    }
-
     private float PowerScale { get { return _currentPower / (Power + PowerAlt); } }
     private float Pitch { get { return FirePitch * (1 - PowerScale + PowerAlt / (Power + PowerAlt)); } }
     private float Range { get { return PowerScale * PushRange; } }
