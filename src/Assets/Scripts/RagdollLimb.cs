@@ -58,10 +58,10 @@ public class RagdollLimb : SplashingActor
 
     public override bool IgnoreOverlap
     {
-        get { return OverlapLayer == 2; }
+        get { return OverlapLayer == PhysicManager.IgnoreRaycastLayer; }
         set
         {
-            OverlapLayer = value ? 2 : (IsRagdoll ? transform : ColliderContainer).gameObject.layer;
+            OverlapLayer = value ? PhysicManager.IgnoreRaycastLayer : (IsRagdoll ? transform : ColliderContainer).gameObject.layer;
         }
     }
 

@@ -48,10 +48,10 @@ public abstract class RagdollPawn : Pawn
 
     public override bool IgnoreOverlap
     {
-        get { return OverlapLayer == 2; }
+        get { return OverlapLayer == PhysicManager.IgnoreRaycastLayer; }
         set
         {
-            OverlapLayer = value ? 2 : OverlapColliders.gameObject.layer;
+            OverlapLayer = value ? PhysicManager.IgnoreRaycastLayer : OverlapColliders.gameObject.layer;
         }
     }
 

@@ -203,19 +203,19 @@ public abstract class PhysicActor : Actor
 
     public virtual bool IgnoreOverlap
     {
-        get { return OverlapLayer == (int) Layer.IgnoreOverlap; }
+        get { return OverlapLayer == PhysicManager.IgnoreRaycastLayer; }
 
         set
         {
             if (value == true)
             {
-                if (OverlapLayer != (int) Layer.IgnoreOverlap)
+                if (OverlapLayer != PhysicManager.IgnoreRaycastLayer)
                 {
                     _lastOverlapLayer = OverlapLayer;
-                    OverlapLayer = (int) Layer.IgnoreOverlap;
+                    OverlapLayer = PhysicManager.IgnoreRaycastLayer;
                 }
             }
-            else if (OverlapLayer == (int) Layer.IgnoreOverlap)
+            else if (OverlapLayer == PhysicManager.IgnoreRaycastLayer)
             {
                 OverlapLayer = _lastOverlapLayer;
             }
@@ -720,7 +720,7 @@ public abstract class PhysicActor : Actor
 
         Vector2 localBoxCenter = transform.TransformVector(OverlapBounds.center);
 
-        Vector2 from = (Vector2)Position + localBoxCenter;
+        Vector2 from = Position + localBoxCenter;
 
         bool ignoreOverlap = IgnoreOverlap;
         IgnoreOverlap = true;

@@ -154,7 +154,7 @@ public class PhysicManager : Singleton<PhysicManager>
     {
         var hitObject = hitCollider.gameObject;
         var ignoreLayer = hitObject.layer;
-        var ignoreIteration = iteration + 1;
+        var ignoreIteration = iteration + NormalIgnoreIterations;
 
         if (((1 << ignoreLayer) & _singleColliderMask) != 0)
         {
@@ -168,12 +168,12 @@ public class PhysicManager : Singleton<PhysicManager>
             }
             else
             {
-                ignoreIteration += 2;
+                ignoreIteration += ActorIgnoreIterations;
             }
 
             var hit = hitCollider.transform.parent;
 
-            if (hit.childCount > 4)
+            if (hit.childCount > MaxIgnoreChildren)
             {
                 Debug.LogWarning("Too many children: " + hit);
             }
@@ -776,20 +776,20 @@ public class PhysicManager : Singleton<PhysicManager>
 
             var vec = actor.WorldCenterOfMass - explosion.Position;
             vec.Normalize();
-            var raycastActor2 = actor as PhysicActor;
-            var raycastActor = actor as RagdollPawn;
+            var raycastTarget = actor;
+            var ragdoll = actor as RagdollPawn;
 
-            if (raycastActor)
+            if (ragdoll)
             {
-                raycastActor2 = raycastActor.MainLimb;
+                raycastTarget = ragdoll.MainLimb;
             }
 
-            var prevLayer = raycastActor2.RaycastLayer;
-            raycastActor2.RaycastLayer = SpecialRaycastLayer;
+            var prevLayer = raycastTarget.RaycastLayer;
+            raycastTarget.RaycastLayer = SpecialRaycastLayer;
 
             var raycast = Physics2D.Raycast(explosion.Position, vec, radius, _specialMask);
             raycast.distance = raycast.fraction * radius;
-            raycastActor2.RaycastLayer = prevLayer;
+            raycastTarget.RaycastLayer = prevLayer;
 
             if (!raycast.collider || IsTerrainCollider(raycast.collider))
             {

@@ -44,8 +44,8 @@ abstract public class Projectile : Item
     protected override void Awake()
     {
         _unarmedLayer = LayerMask.NameToLayer("Projectile");
-        _armedLayer = 0;
-        _triggeredLayer = 2;
+        _armedLayer = PhysicManager.DefaultLayer;
+        _triggeredLayer = PhysicManager.IgnoreRaycastLayer;
 
         base.Awake();
 

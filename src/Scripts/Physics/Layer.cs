@@ -1,5 +1,0 @@
-/// <summary>Unity layers that the code names by number.</summary>
-public enum Layer
-{
-    IgnoreOverlap = 2
-}
