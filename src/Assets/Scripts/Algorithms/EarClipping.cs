@@ -14,55 +14,55 @@ public class EarClipping
 		
 		int n = points.Length;
 		int[] V = new int[n];
-		for (int v = 0; v < n; v++)
+		for (int i = 0; i < n; i++)
 		{
-			V[v] = v;
+			V[i] = i;
 		}
 		int nv = n;
 		int count = 2 * nv;
 		
-		int m = nv - 1;
-		for (int v = nv - 1; nv > 2; )
+		int v = nv - 1;
+		for (int w = nv - 1; nv > 2; )
 		{
 			if (count-- <= 0)
 			{
 				return indices.ToArray();
 			}
 
-			int n2;
+			int u;
 			{
-				n2 = m;
-				if (nv <= n2)
+				u = v;
+				if (nv <= u)
 				{
-					n2 = 0;
+					u = 0;
 				}
-				m = n2 + 1;
-				if (nv <= m)
-				{
-					m = 0;
-				}
-				v = m + 1;
+				v = u + 1;
 				if (nv <= v)
 				{
 					v = 0;
 				}
+				w = v + 1;
+				if (nv <= w)
+				{
+					w = 0;
+				}
 			}
 			
-			if (!CanCut(n2, m, v, nv, V, points))
+			if (!CanCut(u, v, w, nv, V, points))
 			{
 				continue;
 			}
 			
-			int a = V[n2];
-			int b = V[m];
-			int c = V[v];
+			int a = V[u];
+			int b = V[v];
+			int c = V[w];
 			
 			indices.Add(c);
 			indices.Add(b);
 			indices.Add(a);
 			
-			int j = m;
-			for (int i = m + 1; i < nv; i++)
+			int j = v;
+			for (int i = v + 1; i < nv; i++)
 			{
 				V[j] = V[i];
 				j++;

@@ -97,7 +97,7 @@ public static class MarchingSquares
 			{
 				if (_value[i] >= _isoValue)
 				{
-					mask |= 1 << (i & 31);
+					mask |= 1 << i;
 				}
 			}
 			

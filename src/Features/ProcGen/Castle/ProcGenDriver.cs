@@ -152,24 +152,24 @@ public class ProcGenDriver : MonoBehaviour
             AddTile(category, CastleBlock.Type.Wall, '#');
             AddTile(category, CastleBlock.Type.WallBattlement, '^');
 
-            CastleBlock.Direction[] roundCornerDirs =
+            CastleBlock.Direction[] leftRoundCornerDirs =
             {
                 CastleBlock.Direction.NorthWest,
                 CastleBlock.Direction.SouthWest
             };
 
-            foreach (var d in roundCornerDirs)
+            foreach (var d in leftRoundCornerDirs)
             {
                 AddTile(category, CastleBlock.Type.WallRoundCorner, '(', d);
             }
 
-            CastleBlock.Direction[] roundCornerDirs2 =
+            CastleBlock.Direction[] rightRoundCornerDirs =
             {
                 CastleBlock.Direction.NorthEast,
                 CastleBlock.Direction.SouthEast
             };
 
-            foreach (var d in roundCornerDirs2)
+            foreach (var d in rightRoundCornerDirs)
             {
                 AddTile(category, CastleBlock.Type.WallRoundCorner, ')', d);
             }

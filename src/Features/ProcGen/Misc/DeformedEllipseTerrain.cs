@@ -94,13 +94,13 @@ public class DeformedEllipseTerrain
 
     private void Deform()
     {
-        var PointGroupOffsets = Enumerable.Range(0, PointGroupSize).Select(i => i - 4).ToArray();
+        var pointGroupOffsets = Enumerable.Range(0, PointGroupSize).Select(i => i - 4).ToArray();
         for (int i = 0; i < _deformSteps; ++i)
         {
             int target = _rng.Range32(0, _points.Count);
             float distance = ((float)_rng.Random32() / (uint.MaxValue)) * (_maxDistance - _minDistance) + _minDistance;
 
-            foreach (var pointGroupOffset in PointGroupOffsets)
+            foreach (var pointGroupOffset in pointGroupOffsets)
             {
                 int idx = MathExt.Mod(target + pointGroupOffset, _points.Count);
                 float distanceScale = 2.0f / Mathf.Pow(2, Mathf.Abs(pointGroupOffset));
